@@ -1,0 +1,12 @@
+using UnityEngine;
+using GoogleMobileAds;
+using GoogleMobileAds.Api;
+
+public class MainMenuController : MonoBehaviour {
+
+	// Use this for initialization
+	void Start () {
+		// Stores the real screen width over the 1280 default.
+		GlobalConfigController.GetInstance ().globalConfig.screenWidth = Screen.width;
+	}
+}
