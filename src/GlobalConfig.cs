@@ -1,10 +1,12 @@
+using UnityEngine;
+
 /// <summary>
 /// 游戏基本参数，修改后要保存
 /// </summary>
 public class GlobalConfig
 {
 	/// <summary>
-	/// Saving and loading have empty bodies, so these values last only for this session.
+	/// Saved to and loaded from PlayerPrefs by GlobalConfigController.
 	/// </summary>
 	public int controlType;
 	public int resolutionLevel = 1;
@@ -24,6 +26,16 @@ public class GlobalConfigController
 	public static GlobalConfigController GetInstance(){
 		return instance;
 	}
-	public void SaveConfig(){}
-	public void LoadConfig(){}
+	public void SaveConfig(){
+		PlayerPrefs.SetInt("controlType", globalConfig.controlType);
+		PlayerPrefs.SetInt("resolutionLevel", globalConfig.resolutionLevel);
+		PlayerPrefs.SetInt("screenWidth", globalConfig.screenWidth);
+		PlayerPrefs.Save();
+	}
+	public void LoadConfig(){
+		// Nothing saved yet keeps the defaults.
+		globalConfig.controlType = PlayerPrefs.GetInt("controlType", globalConfig.controlType);
+		globalConfig.resolutionLevel = PlayerPrefs.GetInt("resolutionLevel", globalConfig.resolutionLevel);
+		globalConfig.screenWidth = PlayerPrefs.GetInt("screenWidth", globalConfig.screenWidth);
+	}
 }

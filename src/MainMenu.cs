@@ -15,9 +15,10 @@ public class MainMenu : MonoBehaviour {
     void Awake(){
         instance = this;
 
-        // Cars are read before any picker is shown; the Loading overlay is hidden once this menu
+        // Cars and tracks are read before any picker is shown; the Loading overlay is hidden once this menu
         // wakes.
         CarManager.GetInstance().ReadCarsXML();
+        TrackManager.GetInstance().ReadTracksXML();
         FindObjectOfType<UIRoot>().transform.FindChild("Loading").gameObject.SetActive(false);
     }
     public static MainMenu GetInstance(){
