@@ -158,7 +158,7 @@ public class AICar : MonoBehaviour
         carControl.steeringFloat = (cross > 0 ? 1 : -1) * ((angle) / 80f > 1 ? 1 : (angle) / 80f * (angle / 15f > 1 ? 1 : angle / 15f));
 
         // No wall reversing during the first 5 seconds after the race begins.
-        if (Time.time < GameController.GetInstance()._raceBeginTime + 5)
+        if (Time.time < RaceController.getInstance().raceBeginTime + 5)
         {
             return;
         }

@@ -109,7 +109,7 @@ public class CarControl : MonoBehaviour
 	    	SwitchCamera();
 		
 		    //判断是否切换这控制方式并切换
-	   	 	GameController.GetInstance().SwitchControlType();
+	   	 	RaceController.getInstance().SwitchControlType();
 		}
 		else
 		{
@@ -130,7 +130,7 @@ public class CarControl : MonoBehaviour
 		// true.
 		motor.isBreaking = false;
 		// 倒计时期间，终止控制
-		if(GameController.GetInstance() != null && !GameController.GetInstance().raceBegin)
+		if(RaceController.getInstance() != null && !RaceController.getInstance().raceBegin)
 		{
 		    // 施加刹车力
 		    motor.breakTorque = motor.maxBreakTorque;
@@ -467,8 +467,8 @@ public class CarControl : MonoBehaviour
 			steeringFloat = Input.acceleration.x;
 		}
 		
-		// Limits the steering change rate to 1/steerSpeed per second; lastSteeringFloat is only
-		// updated while limited, so it may lag a snapped value.
+		// Limits the steering change rate to 1/steerSpeed per second, measured from the last step's
+		// steering.
 		if(Mathf.Abs(lastSteeringFloat - steeringFloat) > 1 / steerSpeed * Time.fixedDeltaTime)
 		{
 			if(steeringFloat > lastSteeringFloat)
@@ -479,13 +479,12 @@ public class CarControl : MonoBehaviour
 			{
 				currentSteering = lastSteeringFloat - (1 / steerSpeed) * Time.fixedDeltaTime;
 			}
-			
-			lastSteeringFloat = currentSteering;
 		}
 		else
 		{
 			currentSteering = steeringFloat;
 		}
+		lastSteeringFloat = currentSteering;
 		
 		motor.steerAngle = currentSteering * motor.maxSteerAngle;
 		

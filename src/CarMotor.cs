@@ -98,8 +98,8 @@ public class CarMotor : MonoBehaviour
 		
 		LF = transform.FindChild("WheelModels").FindChild("LF").gameObject;
 		RF = transform.FindChild("WheelModels").FindChild("RF").gameObject;
-		LB = transform.FindChild("WheelModels").FindChild("LR").gameObject;
-		RB = transform.FindChild("WheelModels").FindChild("RR").gameObject;
+		LB = transform.FindChild("WheelModels").FindChild("LB").gameObject;
+		RB = transform.FindChild("WheelModels").FindChild("RB").gameObject;
 
 		LF_Smoke = transform.FindChild("Smoke").FindChild("LFWheelSlip").gameObject.GetComponent<ParticleSystem>();
 		RF_Smoke = transform.FindChild("Smoke").FindChild("RFWheelSlip").gameObject.GetComponent<ParticleSystem>();

@@ -101,6 +101,10 @@ public class RaceController : MonoBehaviour
 		wayPointCount = GameObject.FindGameObjectWithTag ("Track").transform.FindChild ("WayPoints").childCount;
 		// The player starts on the last grid slot, so the label begins at 4/4.
 		posLabel.text = "Pos:4/4";
+		// The cars are placed: lift the mask and start the countdown.
+		FindObjectOfType<UIRoot>().transform.FindChild("BlackMask").gameObject.GetComponent<UITexture>().alpha=0;
+		CountBeginTime = Time.time;
+		isCounting = true;
 	}
 
 	void Update ()
@@ -224,16 +228,20 @@ public class RaceController : MonoBehaviour
 
 			playerCar.AddComponent<DirectionCheck> ();
 			playerCar.GetComponent<CarProperty> ().startPos = StartPos;
+			playerCar.AddComponent<ShiftIndicator> ();
+			playerCar.AddComponent<AutoDrive> ();
 			
 			carEntity.id = carid;
 			// A colour index from 0 to 4; Random.value may return 1, which would give 5.
 			carEntity.colorIndex = Mathf.FloorToInt(Random.value*5);
 			playerCar.GetComponent<CarProperty> ().carEntity = carEntity;
+			playerCar.GetComponent<CarPaint> ().carEntity = carEntity;
 			if (playerCar.GetComponent<AICar> () != null) {
 				playerCar.GetComponent<AICar> ().enabled = false;
 			}
 			GameObject.FindGameObjectWithTag ("CameraParent").transform.FindChild ("FellowCamera").gameObject.GetComponent<SmoothFellow> ().target = playerCar.transform;
 			GameObject.FindGameObjectWithTag ("CameraParent").transform.FindChild ("FellowCamera").position=playerCar.transform.position;
+			GameObject.FindGameObjectWithTag ("CameraParent").transform.FindChild ("TrackMapCamera").gameObject.GetComponent<SmoothFellow> ().target = playerCar.transform;
 
 		} else {
 
@@ -258,6 +266,7 @@ public class RaceController : MonoBehaviour
 			carEntity.id = carid;
 			carEntity.colorIndex = Mathf.FloorToInt(Random.value*5);
 			go.GetComponent<CarProperty> ().carEntity=carEntity;
+			go.GetComponent<CarPaint> ().carEntity=carEntity;
 			// GetPlayerPos reads exactly three entries from this list.
 			aicarList.Add (go);
 		}
