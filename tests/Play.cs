@@ -23,6 +23,25 @@ static class Play
 
     public static GameObject Find(string path) { return Engine.Find(path); }
 
+    /// <summary>Picks a car and a track in the main menu and starts the race, as a player does.</summary>
+    public static GameObject StartRace(int carIndex, int trackIndex)
+    {
+        const string pickers = "UIRoot/Menus/QuickRaceMenu/";
+        Load("MainMenu");
+        Run("call UIRoot/Menus/MainMenu QuickRace",
+            "call " + pickers + "SelectCarMenu/CarScrollView/ScrollArea/Grid/" + carIndex + " OnClick",
+            "call " + pickers + "SelectTrackMenu/TrackScrollView/ScrollArea/Grid/" + trackIndex + " OnClick",
+            "call UIRoot/Menus/QuickRaceMenu StartRace", "frames 2");
+        return GameObject.FindGameObjectWithTag("Player");
+    }
+
+    /// <summary>Runs frames until the given time after the countdown began.</summary>
+    public static void RunTo(float secondsAfterCountdown)
+    {
+        float end = RaceController.getInstance().CountBeginTime + secondsAfterCountdown;
+        while (Time.time < end - 0.001f) Engine.Frame();
+    }
+
     public static T Private<T>(object target, string field)
     {
         return (T)target.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
