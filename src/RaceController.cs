@@ -203,6 +203,7 @@ public class RaceController : MonoBehaviour
 		GameObject carObj = Instantiate (Resources.Load<GameObject> (car.resourcePath), transform.position, transform.rotation) as GameObject;
 		carObj.GetComponent<CarProperty> ().startPos = 0;
 		carObj.GetComponent<CarProperty> ().carEntity = carEntity;
+		carObj.GetComponent<CarPaint> ().carEntity = carEntity;
 		carObj.transform.FindChild ("MainBody").FindChild ("InnerView").gameObject.SetActive (false);
 		carObj.transform.FindChild ("FrontCamera").gameObject.SetActive (false);
 		Destroy (carObj.transform.FindChild ("Driver").FindChild ("FPCameraParent").FindChild ("FPCamera").gameObject);
