@@ -40,6 +40,7 @@ public class LapTests
         Play.Run("frames 150");
         Assert.Equal("Pos:4/4", Play.Find("UIRoot/LapInfo/Pos/PosLabel").GetComponent<UILabel>().text);
         Assert.False(Play.Find("UIRoot/FinishUI").activeSelf);
+        Assert.Empty(Engine.errors);
     }
 
     [Fact]

@@ -11,6 +11,8 @@ public class MainMenuTests
     [Fact]
     public void MenuClosesOpensSwapsAndQuits()
     {
+        CarManager.GetInstance().carDic.Clear();
+        TrackManager.GetInstance().trackDic.Clear();
         Play.Load("MainMenu");
         Assert.False(Play.Find("UIRoot/Loading").activeSelf);
         Assert.Equal(3, CarManager.GetInstance().carDic.Count);

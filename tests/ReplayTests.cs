@@ -74,6 +74,7 @@ public class ReplayTests
         Assert.Same(Copies().GetChild(0), camera.target);
         ReplayPlayer copy = Copies().GetChild(1).GetComponent<ReplayPlayer>();
         Assert.Same(recorded, copy.replayInfoList);
+        Assert.Matches("^Paint[0-4]$", copy.GetComponent<CarPaint>().bodyRenderAry[0].material.name);
         Assert.Equal(Expected(copy), copy.transform.position);
         Assert.NotEqual(Pose(recorded, 0), copy.transform.position);
         ReplayPlayer wheel = copy.transform.Find("WheelModels/RB/Wheel").GetComponent<ReplayPlayer>();
@@ -88,6 +89,7 @@ public class ReplayTests
         Assert.False(Play.Find("UIRoot/Replay").activeSelf);
         Assert.False(camera.gameObject.activeSelf);
         Assert.True(player.GetComponent<CarControl>().currentCamera.GetComponent<AudioListener>().enabled);
+        Assert.Empty(Engine.errors);
     }
 
     [Fact]
