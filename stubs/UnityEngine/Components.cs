@@ -54,8 +54,6 @@ namespace UnityEngine
 
     public class Sprite : Object { }
 
-    public class Texture : Object { }
-
     public class TextAsset : Object
     {
         public string text;

@@ -66,7 +66,6 @@ namespace UnityEngine
     public struct WheelHit
     {
         public Vector3 point;
-        public Vector3 normal;
         public float forwardSlip;
         public float sidewaysSlip;
     }
@@ -87,7 +86,7 @@ namespace UnityEngine
 
         public bool GetGroundHit(out WheelHit hit)
         {
-            hit = new WheelHit { point = transform.position - transform.up * radius, normal = transform.up, forwardSlip = forwardSlip, sidewaysSlip = sidewaysSlip };
+            hit = new WheelHit { point = transform.position - transform.up * radius, forwardSlip = forwardSlip, sidewaysSlip = sidewaysSlip };
             return isGrounded;
         }
     }
@@ -95,7 +94,6 @@ namespace UnityEngine
     public struct ContactPoint
     {
         public Vector3 point;
-        public Vector3 normal;
     }
 
     public class Collision
@@ -103,7 +101,6 @@ namespace UnityEngine
         public Vector3 relativeVelocity;
         public ContactPoint[] contacts;
         public GameObject gameObject;
-        public Collider collider;
     }
 
     public struct RaycastHit
@@ -191,8 +188,8 @@ namespace UnityEngine
                     else if (isNew)
                     {
                         Vector3 point = (Max(min[i], min[j]) + Min(max[i], max[j])) / 2;
-                        Collide(boxes[i], bodies[i], boxes[j], bodies[j], point);
-                        Collide(boxes[j], bodies[j], boxes[i], bodies[i], point);
+                        Collide(bodies[i], boxes[j], bodies[j], point);
+                        Collide(bodies[j], boxes[i], bodies[i], point);
                     }
                 }
             foreach (var pair in touching)
@@ -211,15 +208,14 @@ namespace UnityEngine
 
         static GameObject Side(Collider c, Rigidbody rb) { return rb != null ? rb.gameObject : c.gameObject; }
 
-        static void Collide(Collider self, Rigidbody selfBody, Collider other, Rigidbody otherBody, Vector3 point)
+        static void Collide(Rigidbody selfBody, Collider other, Rigidbody otherBody, Vector3 point)
         {
             if (selfBody == null) return;
             var col = new Collision
             {
                 relativeVelocity = selfBody.velocity - (otherBody != null ? otherBody.velocity : Vector3.zero),
-                contacts = new[] { new ContactPoint { point = point, normal = (self.transform.position - point).normalized } },
-                gameObject = Side(other, otherBody),
-                collider = other
+                contacts = new[] { new ContactPoint { point = point } },
+                gameObject = Side(other, otherBody)
             };
             SendAll(selfBody.gameObject, "OnCollisionEnter", col);
         }
