@@ -20,6 +20,15 @@ public static class Player
     {
         string[] words = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
         if (words.Length == 0 || words[0].StartsWith("#")) return;
+        try { Run(words, output); }
+        catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
+        {
+            output.WriteLine("bad command: " + line.Trim());
+        }
+    }
+
+    static void Run(string[] words, TextWriter output)
+    {
         switch (words[0])
         {
             case "frames":
