@@ -28,7 +28,7 @@ static class Play
     {
         const string pickers = "UIRoot/Menus/QuickRaceMenu/";
         Load("MainMenu");
-        Run("call UIRoot/Menus/MainMenu QuickRace",
+        Run("frames 1", "call UIRoot/Menus/MainMenu QuickRace",
             "call " + pickers + "SelectCarMenu/CarScrollView/ScrollArea/Grid/" + carIndex + " OnClick",
             "call " + pickers + "SelectTrackMenu/TrackScrollView/ScrollArea/Grid/" + trackIndex + " OnClick",
             "call UIRoot/Menus/QuickRaceMenu StartRace", "frames 2");
