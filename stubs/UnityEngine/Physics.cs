@@ -125,23 +125,15 @@ namespace UnityEngine
             {
                 if (rb.constraints == RigidbodyConstraints.FreezeAll) continue;
                 var wheels = new List<WheelCollider>();
-                foreach (GameObject go in Subtree(rb.gameObject))
+                foreach (GameObject go in Engine.Subtree(rb.gameObject))
                 {
                     var w = go.GetComponent<WheelCollider>();
-                    if (w != null) wheels.Add(w);
+                    if (w != null && go.activeInHierarchy) wheels.Add(w);
                 }
                 if (wheels.Count > 0) DriveCar(rb, wheels, dt);
                 rb.transform.position += rb.velocity * dt;
             }
             Contacts();
-        }
-
-        static IEnumerable<GameObject> Subtree(GameObject root)
-        {
-            if (!root.activeInHierarchy) yield break;
-            yield return root;
-            for (int i = 0; i < root.transform.childCount; i++)
-                foreach (GameObject go in Subtree(root.transform.GetChild(i).gameObject)) yield return go;
         }
 
         static void DriveCar(Rigidbody rb, List<WheelCollider> wheels, float dt)

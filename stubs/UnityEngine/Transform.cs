@@ -37,8 +37,7 @@ namespace UnityEngine
 
         internal void SetParentRaw(Transform value)
         {
-            if (parentTransform != null) parentTransform.children.Remove(this);
-            else Engine.roots.Remove(gameObject);
+            Detach();
             parentTransform = value;
             if (value != null) value.children.Add(this);
             else if (gameObject.inScene) Engine.roots.Add(gameObject);
