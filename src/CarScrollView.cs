@@ -92,16 +92,15 @@ public class CarScrollView : MonoBehaviour {
         }
 
         carGrid.GetComponent<UIGrid>().Reposition();
-        // Destroy is deferred to the end of the frame, so the old cards are still children here
-        // and index 0 may still point at one of them.
-        SelectCar(0);
+        SelectCar(SelectCarMenu.GetInstance().selectedIndex);
     }
 
     public void CleanGrid(){
         // Destroy does not remove children immediately, so iterating by childCount visits every
-        // child once.
+        // child once; the old cards are then taken out of the grid so they hold no grid places.
         for(int i=0;i<carGrid.transform.childCount;i++){
             Destroy(carGrid.transform.GetChild(i).gameObject);
         }
+        carGrid.transform.DetachChildren();
     }
 }

@@ -67,11 +67,13 @@ public class MainMenu : MonoBehaviour {
 
     public void CloseMainMenu(){
         isClosing = true;
+        isOpening = false;
     }
 
     public void OpenMainMenu(){
         gameObject.SetActive(true);
         isOpening = true;
+        isClosing = false;
     }
 
     public void QuickRace(){
@@ -85,6 +87,7 @@ public class MainMenu : MonoBehaviour {
 
     public void OpenMenuAfterClose(string MenuName){
         isClosing = true;
+        isOpening = false;
         openLater = true;
         openMenuName = MenuName;
     }

@@ -64,14 +64,16 @@ public class TrackScrollView : MonoBehaviour {
             trackCount++;
         }
 
-        // Unlike the car list, no track is selected after refreshing.
         trackGrid.GetComponent<UIGrid>().Reposition();
+        SelectTrack(SelectTrackMenu.GetInstance().selectedIndex);
     }
 
     public void CleanGrid(){
-        // Destroy is deferred, so iterating by childCount visits every old child once.
+        // Destroy is deferred, so iterating by childCount visits every old child once; the old
+        // cards are then taken out of the grid.
         for(int i=0;i<trackGrid.transform.childCount;i++){
             Destroy(trackGrid.transform.GetChild(i).gameObject);
         }
+        trackGrid.transform.DetachChildren();
     }
 }

@@ -41,11 +41,13 @@ public class MainMenuTests
     public void OpenMenuAfterCloseGrowsTheQuickRaceMenuFromZero()
     {
         Play.Load("MainMenu");
-        Play.Run("call " + Menu + " OpenMenuAfterClose QuickRaceMenu", "frames 5");
+        // An opening begun during a close, and a close begun during that opening, each end the other.
+        Play.Run("call " + Menu + " CloseMainMenu", "frames 10", "call " + Menu + " OpenMainMenu", "frames 2",
+            "call " + Menu + " OpenMenuAfterClose QuickRaceMenu", "frames 2");
         Assert.True(Play.Find(Menu).activeSelf);
         Assert.False(Play.Find(Quick).activeSelf);
 
-        Play.Run("frames 20");
+        Play.Run("frames 6");
         Assert.False(Play.Find(Menu).activeSelf);
         GameObject quick = Play.Find(Quick);
         Assert.True(quick.activeSelf);
@@ -127,7 +129,7 @@ public class MainMenuTests
             Track track = TrackManager.GetInstance().trackDic[grid.GetChild(i).GetComponent<TrackUI>().id];
             Assert.Equal(track.name, grid.GetChild(i).Find("NameLabel").GetComponent<UILabel>().text);
             Assert.Equal(track.name + "Thum", grid.GetChild(i).Find("TrackThum").GetComponent<UI2DSprite>().sprite2D.name);
-            Assert.False(grid.GetChild(i).Find("Selected").gameObject.activeSelf);
+            Assert.Equal(i == 0, grid.GetChild(i).Find("Selected").gameObject.activeSelf);
         }
         Play.Run("call " + TrackGrid + "/1 OnClick");
         Assert.Equal(grid.GetChild(1).GetComponent<TrackUI>().id, RaceInfo.GetInstance().trackId);
@@ -137,10 +139,11 @@ public class MainMenuTests
     }
 
     [Fact]
-    public void OpeningOnePickerFadesTheOtherOut()
+    public void OpeningOnePickerFadesTheOtherOutAndRebuildsItsCards()
     {
         Play.Load("MainMenu");
-        Play.Run("call " + Menu + " QuickRace", "call " + Quick + "/SelectCarMenu OpenSelectCarMenu", "frames 10");
+        Play.Run("call " + Menu + " QuickRace", "call " + CarGrid + "/2 OnClick", "call " + TrackGrid + "/1 OnClick",
+            "call " + Quick + "/SelectCarMenu OpenSelectCarMenu", "frames 10");
         Assert.Equal(1f, Play.Find(Quick + "/SelectCarMenu").GetComponent<UIPanel>().alpha);
         GameObject tracks = Play.Find(Quick + "/SelectTrackMenu");
         Assert.Equal(0.6f, tracks.GetComponent<UIPanel>().alpha, 3);
@@ -151,6 +154,21 @@ public class MainMenuTests
         Assert.True(tracks.activeSelf);
         Assert.True(tracks.GetComponent<UIPanel>().alpha >= 1);
         Assert.False(Play.Find(Quick + "/SelectCarMenu").activeSelf);
+        AssertRebuilt(Play.Find(TrackGrid).transform, 2, 300, 1);
+
+        Play.Run("call " + Quick + "/SelectCarMenu OpenSelectCarMenu", "frames 40");
+        AssertRebuilt(Play.Find(CarGrid).transform, 3, 220, 2);
+        AssertHighlighted(Play.Find(CarGrid).transform, 2);
+    }
+
+    static void AssertRebuilt(Transform grid, int cards, float spacing, int selected)
+    {
+        Assert.Equal(cards, grid.childCount);
+        for (int i = 0; i < cards; i++)
+        {
+            Assert.Equal(i * spacing, grid.GetChild(i).localPosition.x);
+            Assert.Equal(i == selected, grid.GetChild(i).Find("Selected").gameObject.activeSelf);
+        }
     }
 
     [Fact]

@@ -51,6 +51,8 @@ namespace UnityEngine
 
         public int childCount { get { return children.Count; } }
 
+        public void DetachChildren() { while (children.Count > 0) children[0].parent = null; }
+
         public Transform GetChild(int index) { return children[index]; }
 
         public Transform Find(string path)
