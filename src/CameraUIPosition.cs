@@ -13,8 +13,8 @@ public class CameraUIPosition : MonoBehaviour
 		GameObject player = GameObject.FindGameObjectWithTag ("Player");
 		Camera cam = player == null ? null : player.GetComponent<CarControl> ().currentCamera;
 		Vector3 viewPos = cam == null ? Vector3.zero : cam.WorldToViewportPoint (trans.position);
-		// Hidden while there is no camera or the point is behind it.
-		bool visible = cam != null && viewPos.z > 0;
+		// Hidden while there is no camera or the point is behind it, and always on the player's own car.
+		bool visible = cam != null && viewPos.z > 0 && !trans.CompareTag ("Player");
 		for (int i = 0; i < UI.transform.childCount; i++) {
 			UI.transform.GetChild (i).gameObject.SetActive (visible);
 		}

@@ -126,5 +126,10 @@ public class AiTests
         Pose(Ai(0), player.transform.position - player.transform.forward * 20, 0, 0);
         Play.Run("frames 1");
         Assert.False(tag.transform.GetChild(0).gameObject.activeSelf);
+
+        // The player's car carries AICar too, but its own tag stays hidden in the chase view.
+        Play.RunTo(5);
+        Play.Run("key V down", "frames 1", "key V up", "frames 1");
+        Assert.False(player.GetComponent<AICar>().aiUI.transform.GetChild(0).gameObject.activeSelf);
     }
 }

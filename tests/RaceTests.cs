@@ -113,6 +113,15 @@ public class RaceTests
         Assert.Equal(back, motor.BackLeftWheel.motorTorque > 0 && motor.BackRightWheel.motorTorque > 0);
         Assert.True(front || motor.FrontLeftWheel.motorTorque == 0);
         Assert.True(back || motor.BackLeftWheel.motorTorque == 0);
+        AudioSource roadNoise = player.transform.Find("AudioSources/RoadNoiseAudio").GetComponent<AudioSource>();
+        Assert.True(motor.speed > 0);
+        Assert.Equal(motor.speed / 150, roadNoise.volume);
+
+        // Throttle given while rolling backward brakes the car hard before it drives forward.
+        Rigidbody body = player.GetComponent<Rigidbody>();
+        body.velocity = -13 * player.transform.forward;
+        Play.Run("frames 100");
+        Assert.True(Vector3.Dot(body.velocity, player.transform.forward) > -5);
     }
 
     [Fact]
