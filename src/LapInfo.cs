@@ -1,7 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Counts a car's waypoints and laps, and takes its finishing place once it has run the race's laps.
+/// Counts a car's waypoints and laps, and takes its finishing place once it has run the race's laps; a
+/// replay copy counts nothing.
 /// </summary>
 public class LapInfo : MonoBehaviour
 {
@@ -20,6 +21,10 @@ public class LapInfo : MonoBehaviour
 
 	void FixedUpdate ()
 	{
+		// A replay copy counts nothing: its car's laps and place were counted in the race.
+		if (GetComponent<ReplayPlayer> ().isReplay) {
+			return;
+		}
 		int next = currentPointNumber + 1 < wpc.waytPointList.Count ? currentPointNumber + 1 : 0;
 		if (Vector3.Distance (transform.position, wpc.waytPointList [next].transform.position) < 10) {
 			currentPointNumber = next;

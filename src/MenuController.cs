@@ -40,4 +40,10 @@ public class MenuController : MonoBehaviour
 			FindObjectOfType<UIRoot> ().transform.FindChild ("Menu").FindChild ("PauseMenu").FindChild ("Options").gameObject.SetActive (true);
 		}
 	}
+
+	// Hands the player's car to the AI driver, or back to the keys.
+	public void SwitchAutoDrive ()
+	{
+		RaceInfo.GetInstance ().isAutoDrive = !RaceInfo.GetInstance ().isAutoDrive;
+	}
 }

@@ -43,11 +43,11 @@ public class MotorTest : MonoBehaviour {
 	}
 
 	void SetWheelLoad(){
-		// Splits load by mass centre; y weights front against back and x left against right. Left
-		// wheels get a negated share, so with x 0.5 they receive negative load.
-		LF.wheelLoad = load* MassCenter.y/1*(-MassCenter.x/1);
+		// Splits load by mass centre; y weights front against back and x right against left, so
+		// the left wheels take the share 1 - x.
+		LF.wheelLoad = load* MassCenter.y/1*(1-MassCenter.x/1);
 		RF.wheelLoad = load* MassCenter.y/1*(MassCenter.x/1);
-		LB.wheelLoad = load* (1-MassCenter.y/1)*(-MassCenter.x/1);
+		LB.wheelLoad = load* (1-MassCenter.y/1)*(1-MassCenter.x/1);
 		RB.wheelLoad = load* (1-MassCenter.y/1)*(MassCenter.x/1);
 	}
 

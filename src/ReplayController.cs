@@ -29,8 +29,7 @@ public class ReplayController : MonoBehaviour
     void Awake()
     {
         instance = this;
-		// Car references are filled only after this 3 second delay, so StartReplay called earlier
-		// would hit null cars.
+		// Car references are filled only after this 3 second delay; StartReplay refuses until then.
 		Invoke("Init",3f);
        
         // The replay UI starts hidden and is shown only while a replay runs.
@@ -64,9 +63,9 @@ public class ReplayController : MonoBehaviour
     //开始回放
     public void StartReplay()
     {
-        // Only car1's sample count is checked. ReplayPlayer reads entries 0 and 1 on every loop,
-        // so each list needs at least two entries.
-        if(car1.GetComponent<ReplayRecorder>().replayInfoList==null||car1.GetComponent<ReplayRecorder>().replayInfoList.Count<10)
+        // Refuses before Init has set car1; only car1's sample count is checked. ReplayPlayer reads
+        // entries 0 and 1 on every loop, so each list needs at least two entries.
+        if(car1==null||car1.GetComponent<ReplayRecorder>().replayInfoList==null||car1.GetComponent<ReplayRecorder>().replayInfoList.Count<10)
         {
             return;
         }

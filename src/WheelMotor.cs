@@ -43,11 +43,12 @@ public class WheelMotor : MonoBehaviour {
 	/// 计算并获取轮子在扭力、阻力下的速度
 	/// </summary>
 	public Vector3 GetMoveVector(){
-		// Throttle and Break each keep their last value when the axis goes the other way, so
-		// neither ever resets to zero.
+		// The axis drives Throttle when forward and Break otherwise; the other one is reset.
 		if (Input.GetAxis ("Vertical") > 0) {
 			Throttle = Input.GetAxis ("Vertical");		
+			Break = 0;
 				} else {
+			Throttle = 0;
 			Break = Input.GetAxis ("Vertical");		
 				}
 		// Quadratic drag that keeps the sign of v: -k·v·|v|.

@@ -127,7 +127,7 @@ public class LapTests
         GameObject player = Play.StartRace(0, 0);
         CarControl control = player.GetComponent<CarControl>();
         Play.RunTo(5);
-        RaceInfo.GetInstance().isAutoDrive = true;
+        Play.Run("call MenuController SwitchAutoDrive");
         try
         {
             Play.Run("frames 400");
@@ -137,7 +137,7 @@ public class LapTests
             Assert.Equal(Mathf.RoundToInt(player.GetComponent<CarMotor>().realSpeed).ToString(),
                 Play.Find("UIRoot/CarInfo/SpeedMeter/SpeedLabel/Value").GetComponent<UILabel>().text);
         }
-        finally { RaceInfo.GetInstance().isAutoDrive = false; }
+        finally { Play.Run("call MenuController SwitchAutoDrive"); }
         Play.Run("frames 1");
         Assert.False(player.GetComponent<AICar>().enabled || control.isAI);
         Assert.True(control.keybordControl);

@@ -96,6 +96,9 @@ public class ReplayTests
     public void ReplayLoopsBackToTheStartAndNeedsTenPoses()
     {
         Play.StartRace(0, 0);
+        Play.Run("call ReplayController StartReplay", "frames 1");
+        Assert.Empty(Engine.errors);
+        Assert.Equal(0, Copies().childCount);
         Play.RunTo(6);
         GameObject first = GameObject.FindGameObjectWithTag("CarsParent").transform.GetChild(0).gameObject;
         List<ReplayInfo> list = first.GetComponent<ReplayRecorder>().replayInfoList;
@@ -112,6 +115,16 @@ public class ReplayTests
         while (Time.time < start + 1.5f) Play.Run("frames 1");
         Assert.True(copy.replayStartTime > start + 0.5f);
         Assert.Equal(Expected(copy), copy.transform.position);
+    }
+
+    [Fact]
+    public void ReplayCopiesCountNoWaypoints()
+    {
+        Play.StartRace(0, 0);
+        Play.RunTo(14);
+        Play.Run("call ReplayController StartReplay", "frames 500");
+        Assert.True(Copies().GetChild(1).position.z > 70);
+        for (int i = 0; i < 4; i++) Assert.Equal(0, Copies().GetChild(i).GetComponent<LapInfo>().currentPointNumber);
     }
 
     [Fact]
@@ -167,17 +180,26 @@ public class ReplayTests
     }
 
     [Fact]
-    public void MotorTestSteersItsFrontWheelsAndMovesByTheWheelVectors()
+    public void MotorTestDrivesWhileWIsHeldAndSteersItsFrontWheels()
     {
         Play.Load("MotorTest");
         GameObject car = Play.Find("MotorTest");
         Play.Run("key W down", "frames 1");
         Assert.Equal(new Vector3(0, 0, 4 * 3000f / 1000 * Time.fixedDeltaTime), car.transform.position);
+        // Each wheel then carries a quarter of the load, so all four keep pushing forward.
+        Play.Run("frames 10");
+        Assert.Equal((4 * 3000f / 1000 + 10 * 4 * 3000f / 250) * Time.fixedDeltaTime, car.transform.position.z, 3);
         Play.Run("key RightArrow down", "frames 1");
         Assert.Equal(40f, car.transform.Find("LF").localEulerAngles.y, 3);
         Assert.Equal(40f, car.transform.Find("RF").localEulerAngles.y, 3);
         Assert.Equal(0f, car.transform.Find("LB").localEulerAngles.y, 3);
+        Play.Run("frames 10");
+        Assert.True(car.transform.position.x > 1);
         Play.Run("key RightArrow up", "key A down", "frames 1");
         Assert.Equal(320f, car.transform.Find("RF").localEulerAngles.y, 3);
+        Play.Run("key A up", "key W up", "frames 5");
+        Vector3 stopped = car.transform.position;
+        Play.Run("frames 10");
+        Assert.Equal(stopped, car.transform.position);
     }
 }
