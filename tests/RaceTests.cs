@@ -179,7 +179,7 @@ public class RaceTests
         CarMotor motor = player.GetComponent<CarMotor>();
         CarControl control = player.GetComponent<CarControl>();
         Play.RunTo(5);
-        Play.Run("key W down", "frames 100", "key A down", "frames 5");
+        Play.Run("key W down", "frames 200", "key A down", "frames 5");
         float rate = Time.fixedDeltaTime / control.steerSpeed;
         Assert.Equal(-5 * rate, control.steeringFloat, 3);
         Assert.Equal(-5 * rate * motor.maxSteerAngle, motor.FrontLeftWheel.steerAngle, 2);
@@ -188,10 +188,19 @@ public class RaceTests
         Assert.Equal(-motor.maxSteerAngle, motor.steerAngle, 2);
         Assert.True(player.transform.eulerAngles.y < yaw && player.transform.eulerAngles.y > 180);
 
-        Play.Run("key A up", "key Space down", "frames 1");
+        ParticleSystem smoke = player.transform.Find("Smoke/LRWheelSlip").GetComponent<ParticleSystem>();
+        int puffs = smoke.particleCount;
+        Play.Run("key Space down", "frames 1");
         Assert.Equal(motor.maxBreakTorque * 2, motor.BackLeftWheel.brakeTorque);
         Assert.Equal(0.75f, motor.BackRightWheel.sidewaysFriction.stiffness);
         Assert.Equal(0f, motor.FrontLeftWheel.brakeTorque);
+        // The softer hand-brake curve lets the rear wheels slide more than the front ones in the turn.
+        WheelHit front, back;
+        motor.FrontLeftWheel.GetGroundHit(out front);
+        motor.BackLeftWheel.GetGroundHit(out back);
+        Assert.True(back.sidewaysSlip > front.sidewaysSlip && front.sidewaysSlip > 0);
+        Assert.True(smoke.particleCount > puffs);
+        Assert.True(player.transform.Find("AudioSources/SlipNoiseAudio").GetComponent<AudioSource>().volume > 0.9f);
     }
 
     [Fact]
@@ -228,24 +237,33 @@ public class RaceTests
     }
 
     [Fact]
-    public void TractionControlCutsTorqueWhenWheelsDifferAndShowsItsLabel()
+    public void FullThrottleSpinsTheRearWheelsAndTractionControlCutsTheirTorqueWhileItsLabelShows()
     {
         GameObject player = Play.StartRace(Granite, 0);
         CarMotor motor = player.GetComponent<CarMotor>();
         UILabel tcsLabel = Label("UIRoot/CarInfo/DriveDisplay/TcsLabel");
+        AudioSource skid = player.transform.Find("AudioSources/SlipNoiseAudio").GetComponent<AudioSource>();
         Play.RunTo(5);
-        Play.Run("key W down", "frames 150");
-        Assert.True(motor.realSpeed > 20 && motor.realSpeed < 60);
-        Assert.False(tcsLabel.enabled);
-        float rpm = motor.BackLeftWheel.rpm;
-        motor.FrontLeftWheel.rpm = motor.FrontRightWheel.rpm = rpm + 1500;
-        Play.Run("frames 1");
-        Assert.True(tcsLabel.enabled);
+        Play.Run("key W down");
+        for (int frame = 0; frame < 250 && !tcsLabel.enabled; frame++) Play.Run("frames 1");
+        Assert.True(tcsLabel.enabled && motor.realSpeed > 20);
+        Assert.True(motor.BackLeftWheel.rpm > motor.FrontLeftWheel.rpm + 500);
+        Assert.True(player.transform.Find("Smoke/LRWheelSlip").GetComponent<ParticleSystem>().particleCount > 0);
         float floor = motor.maxTorque / 2;
         float expected = floor * motor.gearratios[motor.currentGear - 1] * motor.finalTransmissionRatio * 0.3f * (0.4f + motor.rpm / motor.maxRpm * 0.7f);
         Assert.Equal(expected, motor.BackLeftWheel.motorTorque, 1);
-        Play.Run("frames 1");
+
+        // Past first gear the drive stays within the grip: at a steady pull on the straight nothing slips.
+        Play.Run("frames 250");
+        Assert.True(motor.currentGear > 2);
         Assert.False(tcsLabel.enabled);
+        Assert.Equal(0f, skid.volume);
+        foreach (WheelCollider wheel in new[] { motor.FrontLeftWheel, motor.FrontRightWheel, motor.BackLeftWheel, motor.BackRightWheel })
+        {
+            WheelHit hit;
+            wheel.GetGroundHit(out hit);
+            Assert.Equal(0f, hit.forwardSlip + hit.sidewaysSlip);
+        }
     }
 
     [Fact]
@@ -262,9 +280,9 @@ public class RaceTests
         motor.FrontLeftWheel.rpm = motor.FrontRightWheel.rpm = 100;
         motor.BackLeftWheel.rpm = motor.BackRightWheel.rpm = 0;
         Assert.Equal(motor.maxTorque, tcs.GetTorque());
-        motor.BackLeftWheel.rpm = motor.BackRightWheel.rpm = -1000;
+        motor.BackLeftWheel.rpm = motor.BackRightWheel.rpm = -1500;
         control.accFloat = 0;
-        Assert.Equal(motor.maxTorque / (1 + 2200 / 100f), tcs.GetTorque(), 2);
+        Assert.Equal(motor.maxTorque / (1 + 3200 / 100f), tcs.GetTorque(), 2);
         control.accFloat = 1;
         Assert.Equal(motor.maxTorque / 4, tcs.GetTorque());
         motor.realSpeed = 50;

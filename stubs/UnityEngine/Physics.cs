@@ -1,4 +1,4 @@
-// Stand-in for Unity's physics: plain car motion on wheel torques, axis-aligned box contacts and rays; not a physics engine.
+// Stand-in for Unity's physics: plain car motion on wheel torques within each wheel's grip, axis-aligned box contacts and rays; not a physics engine.
 using System;
 using System.Collections.Generic;
 
@@ -77,10 +77,10 @@ namespace UnityEngine
         public float motorTorque;
         public float brakeTorque;
         public float steerAngle;
-        public WheelFrictionCurve forwardFriction;
-        public WheelFrictionCurve sidewaysFriction;
-        /// <summary>Slips that GetGroundHit reports; 0 unless a test sets them.</summary>
-        public float forwardSlip, sidewaysSlip;
+        public WheelFrictionCurve forwardFriction = new WheelFrictionCurve { extremumSlip = 0.4f, extremumValue = 1, asymptoteSlip = 0.8f, asymptoteValue = 0.5f, stiffness = 1 };
+        public WheelFrictionCurve sidewaysFriction = new WheelFrictionCurve { extremumSlip = 0.2f, extremumValue = 1, asymptoteSlip = 0.5f, asymptoteValue = 0.75f, stiffness = 1 };
+        /// <summary>Rim speed beyond the road speed (m/s), and lateral demand beyond the sideways grip (a share of it).</summary>
+        internal float forwardSlip, sidewaysSlip;
 
         public bool isGrounded { get { return gameObject.activeInHierarchy; } }
 
@@ -139,11 +139,14 @@ namespace UnityEngine
         static void DriveCar(Rigidbody rb, List<WheelCollider> wheels, float dt)
         {
             Transform t = rb.transform;
-            float v = Vector3.Dot(rb.velocity, t.forward), drive = 0, brake = 0, steer = 0;
+            float v = Vector3.Dot(rb.velocity, t.forward), drive = 0, brake = 0, steer = 0, yaw = 0, load = rb.mass * 9.81f / wheels.Count;
             int front = 0;
             foreach (WheelCollider w in wheels)
             {
-                drive += w.motorTorque / w.radius;
+                // A wheel driven past its grip spins up (the rim of a 20 kg wheel takes half its mass) and passes on only the grip.
+                float force = w.motorTorque / w.radius, grip = load * w.forwardFriction.extremumValue * w.forwardFriction.stiffness;
+                w.forwardSlip = Math.Max(0, w.forwardSlip + (Math.Abs(force) - grip) / 10 * dt);
+                drive += w.forwardSlip > 0 ? Math.Sign(force) * grip : force;
                 brake += w.brakeTorque / w.radius;
                 if (t.InverseTransformPoint(w.transform.position).z > 0) { steer += w.steerAngle; front++; }
             }
@@ -152,11 +155,16 @@ namespace UnityEngine
             v = v > 0 ? Math.Max(0, v - stop) : Math.Min(0, v + stop);
             if (front > 0)
             {
-                float yaw = v * Mathf.Tan(steer / front * Mathf.Deg2Rad) / Wheelbase * Mathf.Rad2Deg * dt;
-                t.rotation = Quaternion.Euler(0, yaw, 0) * t.rotation;
+                yaw = v * Mathf.Tan(steer / front * Mathf.Deg2Rad) / Wheelbase;
+                t.rotation = Quaternion.Euler(0, yaw * Mathf.Rad2Deg * dt, 0) * t.rotation;
             }
             rb.velocity = t.forward * v;
-            foreach (WheelCollider w in wheels) w.rpm = v / (2 * Mathf.PI * w.radius) * 60;
+            foreach (WheelCollider w in wheels)
+            {
+                float sideGrip = load * w.sidewaysFriction.extremumValue * w.sidewaysFriction.stiffness;
+                w.sidewaysSlip = Math.Max(0, Math.Abs(v * yaw) * rb.mass / wheels.Count / sideGrip - 1);
+                w.rpm = (v + Math.Sign(w.motorTorque) * w.forwardSlip) / (2 * Mathf.PI * w.radius) * 60;
+            }
         }
 
         static void Contacts()
