@@ -69,6 +69,10 @@ public static class Player
         if (panel != null) text += " alpha=" + panel.alpha.ToString("F2", CultureInfo.InvariantCulture);
         var texture = go.GetComponent<UITexture>();
         if (texture != null) text += " alpha=" + texture.alpha.ToString("F2", CultureInfo.InvariantCulture);
+        var audio = go.GetComponent<AudioSource>();
+        if (audio != null) text += " volume=" + audio.volume.ToString("F2", CultureInfo.InvariantCulture);
+        var particles = go.GetComponent<ParticleSystem>();
+        if (particles != null) text += " particles=" + particles.particleCount;
         output.WriteLine(text);
         for (int i = 0; i < go.transform.childCount; i++)
         {

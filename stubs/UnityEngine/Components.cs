@@ -24,7 +24,8 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        public float volume = 1;
+        float level = 1;
+        public float volume { get { return level; } set { level = Mathf.Clamp01(value); } }
         public float pitch = 1;
         public AudioClip lastClip;
         public int plays;
