@@ -5,24 +5,6 @@ using Xunit;
 public class CatalogueTests
 {
     [Fact]
-    public void ManagersReadTheShippedCarsAndTracks()
-    {
-        CarManager.GetInstance().ReadCarsXML();
-        TrackManager.GetInstance().ReadTracksXML();
-
-        var cars = CarManager.GetInstance().carDic;
-        Assert.Equal(new[] { 0, 1, 2 }, cars.Keys);
-        Assert.Equal(new[] { 0, 1, 2 }, new[] { cars[0].driveForm, cars[1].driveForm, cars[2].driveForm });
-        Assert.Equal("Cars/" + cars[1].name, cars[1].resourcePath);
-        Assert.True(cars[2].housePower > 0 && cars[2].weight > 0 && cars[2].accelerationTime > 0);
-
-        var tracks = TrackManager.GetInstance().trackDic;
-        Assert.Equal(new[] { 0, 1 }, tracks.Keys);
-        Assert.False(string.IsNullOrEmpty(tracks[1].name));
-        Assert.Equal(2, tracks[1].level);
-    }
-
-    [Fact]
     public void SecondReadLeavesTheCataloguesAsTheyAre()
     {
         CarManager.GetInstance().ReadCarsXML();

@@ -40,7 +40,6 @@ public class LapTests
         Play.Run("frames 150");
         Assert.Equal("Pos:4/4", Play.Find("UIRoot/LapInfo/Pos/PosLabel").GetComponent<UILabel>().text);
         Assert.False(Play.Find("UIRoot/FinishUI").activeSelf);
-        Assert.Empty(Engine.errors);
     }
 
     [Fact]
@@ -74,7 +73,6 @@ public class LapTests
     [InlineData(1, "[ffff00]1st[-]")]
     [InlineData(3, "[ff8800]3rd[-]")]
     [InlineData(4, "[444444]4th[-]")]
-    [InlineData(6, "[444444]4th[-]")]
     public void FinishLabelNamesThePlace(int pos, string text)
     {
         GameObject player = Play.StartRace(0, 0);

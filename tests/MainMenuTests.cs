@@ -17,6 +17,8 @@ public class MainMenuTests
         Assert.False(Play.Find("UIRoot/Loading").activeSelf);
         Assert.Equal(3, CarManager.GetInstance().carDic.Count);
         Assert.Equal(2, TrackManager.GetInstance().trackDic.Count);
+        Assert.True(CarManager.GetInstance().carDic[2].accelerationTime > 0);
+        Assert.Equal(2, TrackManager.GetInstance().trackDic[1].level);
 
         Play.Run("call " + Menu + " CloseMainMenu", "frames 20");
         GameObject menu = Play.Find(Menu);

@@ -2,23 +2,36 @@ using System;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
+using Xunit;
 
 /// <summary>Drives the game as the player program does: load a scene, then run its commands.</summary>
 static class Play
 {
-    public static readonly StringWriter output = new StringWriter();
-
     public static void Load(string scene)
     {
         Console.SetError(TextWriter.Null);
         Engine.Reset();
         UnityEngine.Random.InitState(7);
         Engine.LoadScene(scene);
+        CheckErrors();
     }
 
+    /// <summary>Runs player commands; a refused command or a logged script error fails the test.</summary>
     public static void Run(params string[] lines)
     {
-        foreach (string line in lines) Player.Execute(line, output);
+        foreach (string line in lines)
+        {
+            var answer = new StringWriter();
+            Player.Execute(line, answer);
+            string text = answer.ToString();
+            Assert.False(text.Contains("no object at") || text.Contains("bad command") || text.Contains("unknown command"), line + ": " + text);
+            CheckErrors();
+        }
+    }
+
+    static void CheckErrors()
+    {
+        Assert.Empty(Engine.errors);
     }
 
     public static GameObject Find(string path) { return Engine.Find(path); }
@@ -40,6 +53,7 @@ static class Play
     {
         float end = RaceController.getInstance().CountBeginTime + secondsAfterCountdown;
         while (Time.time < end - 0.001f) Engine.Frame();
+        CheckErrors();
     }
 
     public static T Private<T>(object target, string field)

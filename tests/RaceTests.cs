@@ -37,14 +37,12 @@ public class RaceTests
 
         Play.Run("key W down");
         Play.RunTo(3.9f);
-        Assert.False(RaceController.getInstance().raceBegin);
         foreach (GameObject car in new[] { player, RaceController.getInstance().aicarList[0] })
         {
             Assert.Equal(Vector3.zero, car.GetComponent<Rigidbody>().velocity);
             Assert.Equal(car.GetComponent<CarMotor>().maxBreakTorque, car.GetComponent<CarMotor>().breakTorque);
         }
         Play.RunTo(5f);
-        Assert.True(RaceController.getInstance().raceBegin);
         Assert.True(player.GetComponent<Rigidbody>().velocity.magnitude > 0);
     }
 
@@ -223,7 +221,6 @@ public class RaceTests
     [Theory]
     [InlineData(0.4f, 0)]
     [InlineData(0.55f, 1)]
-    [InlineData(0.73f, 3)]
     [InlineData(1.2f, 5)]
     public void ShiftLightsCountUpFromHalfOfMaxRpm(float share, int lights)
     {

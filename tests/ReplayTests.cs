@@ -89,7 +89,6 @@ public class ReplayTests
         Assert.False(Play.Find("UIRoot/Replay").activeSelf);
         Assert.False(camera.gameObject.activeSelf);
         Assert.True(player.GetComponent<CarControl>().currentCamera.GetComponent<AudioListener>().enabled);
-        Assert.Empty(Engine.errors);
     }
 
     [Fact]
@@ -97,7 +96,6 @@ public class ReplayTests
     {
         Play.StartRace(0, 0);
         Play.Run("call ReplayController StartReplay", "frames 1");
-        Assert.Empty(Engine.errors);
         Assert.Equal(0, Copies().childCount);
         Play.RunTo(6);
         GameObject first = GameObject.FindGameObjectWithTag("CarsParent").transform.GetChild(0).gameObject;

@@ -14,14 +14,13 @@ namespace GoogleMobileAds.Api
         public static readonly AdSize Banner = new AdSize();
     }
 
-    public enum AdPosition { Top, Bottom, TopLeft, TopRight, BottomLeft, BottomRight }
+    public enum AdPosition { TopRight }
 
     public class InterstitialAd
     {
-        public readonly string adUnitId;
         public bool loaded, shown;
 
-        public InterstitialAd(string adUnitId) { this.adUnitId = adUnitId; }
+        public InterstitialAd(string adUnitId) { }
         public void LoadAd(AdRequest request) { loaded = true; }
         public bool IsLoaded() { return loaded; }
         public void Show() { shown = true; }
@@ -29,12 +28,10 @@ namespace GoogleMobileAds.Api
 
     public class BannerView
     {
-        public readonly string adUnitId;
-        public readonly AdSize size;
         public readonly AdPosition position;
         public bool loaded, visible;
 
-        public BannerView(string adUnitId, AdSize size, AdPosition position) { this.adUnitId = adUnitId; this.size = size; this.position = position; }
+        public BannerView(string adUnitId, AdSize size, AdPosition position) { this.position = position; }
         public void LoadAd(AdRequest request) { loaded = true; }
         public void Show() { visible = true; }
         public void Hide() { visible = false; }

@@ -43,8 +43,7 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        public readonly Dictionary<string, Object> textures = new Dictionary<string, Object>();
-        public void SetTexture(string propertyName, Object texture) { textures[propertyName] = texture; }
+        public void SetTexture(string propertyName, Object texture) { }
     }
 
     public class RenderTexture : Object
@@ -77,11 +76,10 @@ namespace UnityEngine
     public class LineRenderer : Renderer
     {
         public Vector3[] positions = new Vector3[0];
-        public float startWidth, endWidth;
 
         public void SetVertexCount(int count) { System.Array.Resize(ref positions, count); }
         public void SetPosition(int index, Vector3 position) { positions[index] = position; }
-        public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
+        public void SetWidth(float start, float end) { }
     }
 
     public class Projector : Behaviour
@@ -107,7 +105,6 @@ namespace UnityEngine
 
     public class MeshFilter : Component
     {
-        public Mesh sharedMesh;
         Mesh own;
 
         /// <summary>The filter's own copy of its mesh; with no mesh set, a unit cube stands in as placeholder art.</summary>
@@ -117,8 +114,7 @@ namespace UnityEngine
             {
                 if (own == null)
                 {
-                    Mesh source = sharedMesh ?? Mesh.Cube();
-                    own = new Mesh { name = source.name, vertices = (Vector3[])source.vertices.Clone() };
+                    own = Mesh.Cube();
                 }
                 return own;
             }
@@ -130,12 +126,11 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         public readonly Dictionary<AvatarIKGoal, Vector3> ikPositions = new Dictionary<AvatarIKGoal, Vector3>();
-        public readonly Dictionary<AvatarIKGoal, Quaternion> ikRotations = new Dictionary<AvatarIKGoal, Quaternion>();
         public readonly Dictionary<AvatarIKGoal, float> ikPositionWeights = new Dictionary<AvatarIKGoal, float>();
         public readonly Dictionary<AvatarIKGoal, float> ikRotationWeights = new Dictionary<AvatarIKGoal, float>();
 
         public void SetIKPosition(AvatarIKGoal goal, Vector3 position) { ikPositions[goal] = position; }
-        public void SetIKRotation(AvatarIKGoal goal, Quaternion rotation) { ikRotations[goal] = rotation; }
+        public void SetIKRotation(AvatarIKGoal goal, Quaternion rotation) { }
         public void SetIKPositionWeight(AvatarIKGoal goal, float weight) { ikPositionWeights[goal] = weight; }
         public void SetIKRotationWeight(AvatarIKGoal goal, float weight) { ikRotationWeights[goal] = weight; }
     }

@@ -27,7 +27,6 @@ namespace UnityEngine
 
     public class Collider : Component
     {
-        public bool enabled = true;
         public bool isTrigger;
 
         public Rigidbody attachedRigidbody
@@ -107,7 +106,6 @@ namespace UnityEngine
     {
         public Vector3 point;
         public Vector3 normal;
-        public float distance;
         public Collider collider;
     }
 
@@ -170,7 +168,7 @@ namespace UnityEngine
         static void Contacts()
         {
             var boxes = new List<BoxCollider>();
-            foreach (BoxCollider b in Engine.Components<BoxCollider>()) if (b.enabled) boxes.Add(b);
+            boxes.AddRange(Engine.Components<BoxCollider>());
             var now = new HashSet<KeyValuePair<Collider, Collider>>();
             var min = new Vector3[boxes.Count];
             var max = new Vector3[boxes.Count];
@@ -241,14 +239,14 @@ namespace UnityEngine
             bool found = false;
             foreach (BoxCollider box in Engine.Components<BoxCollider>())
             {
-                if (!box.enabled || (layerMask & (1 << box.gameObject.layer)) == 0) continue;
+                if ((layerMask & (1 << box.gameObject.layer)) == 0) continue;
                 Vector3 min, max, normal;
                 box.Bounds(out min, out max);
                 float dist;
                 if (!RayBox(origin, d, min, max, out dist, out normal) || dist > best) continue;
                 best = dist;
                 found = true;
-                hitInfo = new RaycastHit { point = origin + d * dist, normal = normal, distance = dist, collider = box };
+                hitInfo = new RaycastHit { point = origin + d * dist, normal = normal, collider = box };
             }
             return found;
         }

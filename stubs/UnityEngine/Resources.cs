@@ -27,7 +27,7 @@ namespace UnityEngine
                     if (Path.GetFileNameWithoutExtension(f) == name) { file = f; break; }
             if (file == null) return null;
             string ext = Path.GetExtension(file).ToLowerInvariant();
-            if (ext == ".xml" || ext == ".txt") asset = new TextAsset { text = File.ReadAllText(file) };
+            if (ext == ".xml") asset = new TextAsset { text = File.ReadAllText(file) };
             else if (ext == ".layout") asset = Layout.Load(File.ReadAllLines(file), false)[0];
             else asset = (Object)Activator.CreateInstance(type.IsAbstract || type == typeof(GameObject) ? typeof(Object) : type, true);
             asset.name = name;
@@ -89,8 +89,8 @@ namespace UnityEngine
                     i = close + 1;
                 }
                 Type type = FindType(typeName);
-                var c = typeName == "Transform" ? go.transform : (Component)Activator.CreateInstance(type, true);
-                if (!(c is Transform)) go.Attach(c);
+                var c = (Component)Activator.CreateInstance(type, true);
+                go.Attach(c);
                 if (args != null) foreach (string a in Split(args)) fields.Add(new KeyValuePair<Component, string>(c, a));
             }
         }
@@ -167,8 +167,6 @@ namespace UnityEngine
             if (type == typeof(bool)) return bool.Parse(value);
             if (type.IsEnum) return Enum.Parse(type, value);
             if (type == typeof(Vector3)) return new Vector3(F(parts[0]), F(parts[1]), parts.Length > 2 ? F(parts[2]) : 0);
-            if (type == typeof(Vector2)) return new Vector2(F(parts[0]), F(parts[1]));
-            if (type == typeof(Color)) return new Color(F(parts[0]), F(parts[1]), F(parts[2]), parts.Length > 3 ? F(parts[3]) : 1);
             if (type.IsArray)
             {
                 var arr = Array.CreateInstance(type.GetElementType(), parts.Length);
