@@ -15,15 +15,7 @@ public class FWDMotor : CarMotor {
 		if(groundedLB) { distanceLB = -BackLeftWheel.transform.InverseTransformPoint(LBHitData.point).y - BackLeftWheel.radius; }
 		if(groundedRB) { distanceRB = -BackRightWheel.transform.InverseTransformPoint(RBHitData.point).y - BackRightWheel.radius; }
 
-		// Speed in km/h is taken from a rear wheel, as in FourWheelDriveMotor.
-		if(BackLeftWheel.isGrounded) {
-			speed = BackLeftWheel.rpm * BackLeftWheel.radius * 2.0f * Mathf.PI * 60 / 1000;
-		}else if(BackRightWheel.isGrounded) {
-			speed = BackRightWheel.rpm * BackRightWheel.radius * 2.0f * Mathf.PI * 60 / 1000;
-		}else{
-			breakTorque = 100;
-			speed = 0;
-		}
+		ReadSpeed();
 
 		//　変速機関数を呼ぶ 
 		ChangeGear();

@@ -13,19 +13,7 @@ public class FourWheelDriveMotor : CarMotor {
 		if(groundedLB) { distanceLB = -BackLeftWheel.transform.InverseTransformPoint(LBHitData.point).y - BackLeftWheel.radius; }
 		if(groundedRB) { distanceRB = -BackRightWheel.transform.InverseTransformPoint(RBHitData.point).y - BackRightWheel.radius; }
 
-		if(BackLeftWheel.isGrounded) { // 一部のタイヤが地上にいないと速度が出ないときの対策 
-			// Speed is taken from a rear wheel, because a wheel off the ground gives no useful
-			// rpm. The formula is rpm × circumference × 60 / 1000, giving km/h: 1000 rpm at radius
-			// 0.3 is about 113.
-			speed = BackLeftWheel.rpm * BackLeftWheel.radius * 2.0f * Mathf.PI * 60 / 1000;
-		}else if(BackRightWheel.isGrounded) {
-			speed = BackRightWheel.rpm * BackRightWheel.radius * 2.0f * Mathf.PI * 60 / 1000;
-		}else{
-			// With both rear wheels airborne, speed is forced to zero and breakTorque is set to
-			// 100 before Break runs.
-			breakTorque = 100;
-			speed = 0;
-		}
+		ReadSpeed();
 
 		//　変速機関数を呼ぶ 
 		ChangeGear();

@@ -28,15 +28,7 @@ public class RWDMotor : CarMotor
 		if (groundedRB)
 			distanceRB = -BackRightWheel.transform.InverseTransformPoint (RBHitData.point).y - BackRightWheel.radius;
 		
-		// Speed in km/h is taken from a rear wheel, as in FourWheelDriveMotor.
-		if (BackLeftWheel.isGrounded) {
-			speed = BackLeftWheel.rpm * BackLeftWheel.radius * 2.0f * Mathf.PI * 60 / 1000;
-		} else if (BackRightWheel.isGrounded) {
-			speed = BackRightWheel.rpm * BackRightWheel.radius * 2.0f * Mathf.PI * 60 / 1000;
-		} else {
-			breakTorque = 100;
-			speed = 0;
-		}
+		ReadSpeed ();
 
 		//大小调用ChangeGear方法更新换挡动力输出系数
 		ChangeGear ();

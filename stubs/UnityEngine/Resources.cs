@@ -166,7 +166,7 @@ namespace UnityEngine
             if (type == typeof(string)) return value;
             if (type == typeof(bool)) return bool.Parse(value);
             if (type.IsEnum) return Enum.Parse(type, value);
-            if (type == typeof(Vector3)) return new Vector3(F(parts[0]), F(parts[1]), parts.Length > 2 ? F(parts[2]) : 0);
+            if (type == typeof(Vector3)) return new Vector3(F(parts[0]), F(parts[1]), F(parts[2]));
             if (type.IsArray)
             {
                 var arr = Array.CreateInstance(type.GetElementType(), parts.Length);
