@@ -15,7 +15,8 @@ public class ADController : MonoBehaviour {
 		RequestInterstitial();
 	}
 	public void  RequestInterstitial(){
-		// Each call makes a new interstitial, replacing the previous reference.
+		// Each call makes a new interstitial, destroying the previous one.
+		if (interstitial != null) interstitial.Destroy();
 		interstitial = new InterstitialAd(adUnitId);  
 		AdRequest request = new AdRequest.Builder().Build(); 
 		this.interstitial.LoadAd(request);
@@ -26,5 +27,9 @@ public class ADController : MonoBehaviour {
 		if (interstitial.IsLoaded()) {
 			interstitial.Show();
 		}
+	}
+
+	void OnDestroy() {
+		interstitial.Destroy();
 	}
 }

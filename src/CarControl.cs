@@ -73,6 +73,9 @@ public class CarControl : MonoBehaviour
 
 	// 是否由AI控制
 	public bool isAI;
+
+	// V pressed in a rendered frame, waiting for the next physics step
+	private bool switchCameraPressed;
 	
 	// Use this for initialization
 	void Start()
@@ -123,6 +126,16 @@ public class CarControl : MonoBehaviour
 		innerSteeringWheel = this.transform.FindChild("MainBody").FindChild("InnerView").FindChild("SteeringWheelParent").FindChild("SteeringWheel");
 	}
 
+	// A V press is caught in the rendered frame and taken by the next physics step, so it is
+	// neither missed nor repeated when a frame runs zero or several steps.
+	void Update()
+	{
+		if(Input.GetKeyDown (KeyCode.V))
+		{
+			switchCameraPressed = true;
+		}
+	}
+
 	//计算双向吸附,可以说某种意义上的高度吸附
 	void FixedUpdate ()
 	{
@@ -154,14 +167,16 @@ public class CarControl : MonoBehaviour
 
             }
             // Returning here skips Drive and Steer during the countdown, leaving the full brake
-            // torque set above in place.
+            // torque set above in place; a V press then is dropped.
+            switchCameraPressed = false;
             return;
 		}
 		else
 		{
 			// V键切换摄像机
-			if(Input.GetKeyDown (KeyCode.V) && !isAI)
+			if(switchCameraPressed && !isAI)
 			{
+				switchCameraPressed = false;
 				// SwitchCamera uses cameras that only non-AI cars look up in Start.
 				SwitchCamera();
 			}

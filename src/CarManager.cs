@@ -60,7 +60,7 @@ public class CarManager
 						car.maxSpeed=int.Parse(xn2.InnerText);
 						break;
 					case "AccelerationTime":
-						car.accelerationTime=double.Parse(xn2.InnerText);
+						car.accelerationTime=double.Parse(xn2.InnerText, System.Globalization.CultureInfo.InvariantCulture);
 						break;
 					case "DriveForm":
 						car.driveForm=int.Parse(xn2.InnerText);

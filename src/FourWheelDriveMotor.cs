@@ -26,10 +26,11 @@ public class FourWheelDriveMotor : CarMotor {
 
 		// モータートルクの設定
 		if(isShifting || rpm > maxRpm) {  // トランスミッション動作中、レブリミッターが有効
-			// Only the front wheels are zeroed here, so the rear wheels keep whatever torque they
-			// had during a shift or over the limiter.
+			// All four driven wheels are zeroed during a shift or over the limiter.
 			FrontLeftWheel.motorTorque = 0;
 			FrontRightWheel.motorTorque = 0;
+			BackLeftWheel.motorTorque = 0;
+			BackRightWheel.motorTorque = 0;
 		}else {
 			if(currentGear>0) { // 変速機関数を通るギアではなく、ニュートラル、バックでもない
 				// With TCS on, the base torque comes from tcs.GetTorque, and wheels off the ground
@@ -49,8 +50,11 @@ public class FourWheelDriveMotor : CarMotor {
 					if(BackRightWheel.isGrounded) { BackRightWheel.motorTorque = torque * gearratios[currentGear-1] * finalTransmissionRatio * 0.3f * (0.4f+(rpm/maxRpm)*0.7f); }
 				}
 			}else { // バック入力時 
+				// Reverse drives the front wheels only; the rear wheels drop their forward torque.
 				FrontLeftWheel.motorTorque = torque * 2.0f * finalTransmissionRatio;
 				FrontRightWheel.motorTorque = torque * 2.0f * finalTransmissionRatio;
+				BackLeftWheel.motorTorque = 0;
+				BackRightWheel.motorTorque = 0;
 			}
 		}
 		// ハンドル角の設定 

@@ -24,7 +24,7 @@ public class MainMenuADController:MonoBehaviour
 				}
 		}
 	void OnDestroy(){
-		// The banner is only hidden when this object is destroyed, not destroyed itself.
-		bannerView.Hide();
+		// The banner is destroyed with this object, so a later visit does not leave it behind.
+		bannerView.Destroy();
 	}
 }  

@@ -48,9 +48,9 @@ public class MeshDeform : MonoBehaviour {
 			if(distance >= crashRadius) {	//衝突範囲外にある頂点であれば 
 				continue;	//次の処理へ 
 			}
-			// Each vertex moves toward the local origin by force × distance / radius. The push is
-			// greatest at the edge of the radius and near zero at the impact point itself.
-			meshPoints[i] = meshPoints[i] + (-meshPoints[i].normalized * crashForece * distance/crashRadius);			//頂点座標の再計算 
+			// Each vertex moves toward the local origin by force × (1 - distance / radius). The push
+			// is greatest at the impact point and fades to zero at the edge of the radius.
+			meshPoints[i] = meshPoints[i] + (-meshPoints[i].normalized * crashForece * (1 - distance/crashRadius));			//頂点座標の再計算 
 
 		}
 		bodyMesh.vertices = meshPoints;									//ボディーメッシュに頂点座標を設定 

@@ -53,9 +53,8 @@ public class MotorTest : MonoBehaviour {
 
 
 	public float GetTorque(float RPM){
-		// Converts speed into wheel rpm, though 1000/60 suits km-per-hour input while _speed is in
-		// units per second.
-		_RPM = _speed*1000/60/(Mathf.PI*LB.r*2);
+		// Converts speed in units per second into wheel rpm: 60 seconds over the circumference.
+		_RPM = _speed*60/(Mathf.PI*LB.r*2);
 		// The limit is clamped to 0.2 to 1 times _maxTorque, but the method returns a constant
 		// 1000 regardless.
 		float maxt = _maxTorque*RPM/maxRpm*2;

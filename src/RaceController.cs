@@ -233,8 +233,8 @@ public class RaceController : MonoBehaviour
 			playerCar.AddComponent<AutoDrive> ();
 			
 			carEntity.id = carid;
-			// A colour index from 0 to 4; Random.value may return 1, which would give 5.
-			carEntity.colorIndex = Mathf.FloorToInt(Random.value*5);
+			// A colour index from 0 to 4; the upper bound of an int range is excluded.
+			carEntity.colorIndex = Random.Range(0, 5);
 			playerCar.GetComponent<CarProperty> ().carEntity = carEntity;
 			playerCar.GetComponent<CarPaint> ().carEntity = carEntity;
 			if (playerCar.GetComponent<AICar> () != null) {
@@ -265,7 +265,7 @@ public class RaceController : MonoBehaviour
 			go.GetComponent<CarMotor> ().maxBreakTorque *= 1.0f;
 			go.GetComponent<CarProperty> ().startPos = StartPos;
 			carEntity.id = carid;
-			carEntity.colorIndex = Mathf.FloorToInt(Random.value*5);
+			carEntity.colorIndex = Random.Range(0, 5);
 			go.GetComponent<CarProperty> ().carEntity=carEntity;
 			go.GetComponent<CarPaint> ().carEntity=carEntity;
 			// GetPlayerPos reads exactly three entries from this list.

@@ -30,9 +30,9 @@ public class ReplayPlayer : MonoBehaviour
     {
         if (isReplay)
         {
-            // The next entry after the current one must exist. Once the index passes Count-3,
-            // playback restarts at entry 0 with a new start time.
-            if (currentReplayinfoIndex > replayInfoList.Count - 3)  //已经回放结束
+            // The next entry after the current one must exist. Once the elapsed time passes the
+            // last pair, Count-2 and Count-1, playback restarts at entry 0 with a new start time.
+            if (Mathf.FloorToInt((Time.time - replayStartTime) / recordInterval) > replayInfoList.Count - 2)  //已经回放结束
             {
                 replayStartTime = Time.time;
                 currentReplayinfoIndex = 0;
@@ -92,8 +92,10 @@ public class ReplayPlayer : MonoBehaviour
 
 
         isReplay = true;
-        // Elapsed replay time is measured from here.
+        // Elapsed replay time is measured from here; no pair is loaded yet, so the first step loads
+        // entries 0 and 1.
         replayStartTime = Time.time;
+        currentReplayinfoIndex = -1;
 
     }
 

@@ -32,11 +32,13 @@ public class ReplayRecorder : MonoBehaviour
 
     void Update()
     {
-        // Samples fall on the first frame after the interval passes, so real spacing is at least
-        // the interval. Playback assumes exactly the interval.
+        // Samples fall on the first frame after the interval passes; the next one is due an
+        // interval after this one was due, so they keep the exact spacing that playback assumes.
         if (rc.isRecording && Time.time > recordInterval + lastRecordTime)
         {
+            float dueTime = recordInterval + lastRecordTime;
             RecordInfo();
+            lastRecordTime = dueTime;
         }
     }
 

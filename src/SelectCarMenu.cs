@@ -49,6 +49,7 @@ public class SelectCarMenu : MonoBehaviour {
 
     public void CloseSelectCarMenu(){
         isClosing = true;
+        isOpening = false;
     }
 
     /// <summary>
@@ -58,5 +59,6 @@ public class SelectCarMenu : MonoBehaviour {
         gameObject.SetActive(true);
         SelectTrackMenu.GetInstance().CloseSelectTrackMenu();
         isOpening = true;
+        isClosing = false;
     }
 }

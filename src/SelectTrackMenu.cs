@@ -48,6 +48,7 @@ public class SelectTrackMenu : MonoBehaviour {
 
     public void CloseSelectTrackMenu(){
         isClosing = true;
+        isOpening = false;
     }
 
     /// <summary>
@@ -57,5 +58,6 @@ public class SelectTrackMenu : MonoBehaviour {
         gameObject.SetActive(true);
         SelectCarMenu.GetInstance().CloseSelectCarMenu();
         isOpening = true;
+        isClosing = false;
     }
 }

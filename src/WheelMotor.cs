@@ -70,11 +70,13 @@ public class WheelMotor : MonoBehaviour {
 	/// Wheels the steer.
 	/// </summary>
 	private Vector3 WheelSteer(){
-		// The sign of the cross product's y picks which side the slip angle is on.
-		float dir = Vector3.Cross (transform.forward,transform.position+motorTest.moveVector).y;
+		// The sign of the cross product's y picks which side the slip angle is on: positive when
+		// the car moves to the right of the wheel's heading.
+		float dir = Vector3.Cross (transform.forward,motorTest.moveVector).y;
 		slipAngle = (dir>0?1.0f:-1.0f)*Vector3.Angle (transform.forward, motorTest.moveVector) ;
 		Vector3 sideFriction = Vector3.zero;
-		sideFriction = slipAngle *transform.forward;
+		// Side friction acts across the wheel, against the slip.
+		sideFriction = -slipAngle *transform.right;
 		return sideFriction;
 	}
 

@@ -89,7 +89,7 @@ public class CollisionTests
         for (int i = 0; i < before.Length; i++)
         {
             float distance = (before[i] - contact).magnitude;
-            Vector3 expected = distance < 0.8f ? before[i] - before[i].normalized * 0.15f * distance / 0.8f : before[i];
+            Vector3 expected = distance < 0.8f ? before[i] - before[i].normalized * 0.15f * (1 - distance / 0.8f) : before[i];
             Assert.Equal(expected, mesh.vertices[i]);
         }
         Assert.NotEqual(before, mesh.vertices);

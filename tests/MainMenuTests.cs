@@ -1,3 +1,4 @@
+using System.Globalization;
 using GoogleMobileAds.Api;
 using UnityEngine;
 using Xunit;
@@ -13,11 +14,15 @@ public class MainMenuTests
     {
         CarManager.GetInstance().carDic.Clear();
         TrackManager.GetInstance().trackDic.Clear();
-        Play.Load("MainMenu");
+        // A device whose locale writes a decimal comma still reads the data file's points.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try { Play.Load("MainMenu"); }
+        finally { CultureInfo.CurrentCulture = culture; }
         Assert.False(Play.Find("UIRoot/Loading").activeSelf);
         Assert.Equal(3, CarManager.GetInstance().carDic.Count);
         Assert.Equal(2, TrackManager.GetInstance().trackDic.Count);
-        Assert.True(CarManager.GetInstance().carDic[2].accelerationTime > 0);
+        Assert.Equal(4.8, CarManager.GetInstance().carDic[2].accelerationTime);
         Assert.Equal(2, TrackManager.GetInstance().trackDic[1].level);
 
         Play.Run("call " + Menu + " CloseMainMenu", "frames 20");
@@ -161,6 +166,12 @@ public class MainMenuTests
         Play.Run("call " + Quick + "/SelectCarMenu OpenSelectCarMenu", "frames 40");
         AssertRebuilt(Play.Find(CarGrid).transform, 3, 220, 2);
         AssertHighlighted(Play.Find(CarGrid).transform, 2);
+
+        // Switching back before a fade ends turns it round; the pickers do not stop half-faded.
+        Play.Run("call " + Quick + "/SelectTrackMenu OpenSelectTrackMenu", "frames 5",
+            "call " + Quick + "/SelectCarMenu OpenSelectCarMenu", "frames 40");
+        Assert.True(Play.Find(Quick + "/SelectCarMenu").GetComponent<UIPanel>().alpha >= 1);
+        Assert.False(tracks.activeSelf);
     }
 
     static void AssertRebuilt(Transform grid, int cards, float spacing, int selected)
@@ -174,7 +185,7 @@ public class MainMenuTests
     }
 
     [Fact]
-    public void BannerShowsAtStartAndHidesWhenTheSceneIsLeft()
+    public void BannerShowsAtStartAndIsDestroyedWhenTheSceneIsLeft()
     {
         Play.Load("MainMenu");
         Play.Run("frames 1");
@@ -184,6 +195,7 @@ public class MainMenuTests
         Assert.Equal(AdPosition.TopRight, banner.position);
         Play.Run("load MainMenu");
         Assert.False(banner.visible);
+        Assert.False(banner.loaded);
     }
 
     [Fact]

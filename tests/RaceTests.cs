@@ -251,7 +251,12 @@ public class RaceTests
         Assert.Equal(expected, motor.BackLeftWheel.motorTorque, 1);
 
         // Past first gear the drive stays within the grip: at a steady pull on the straight nothing slips.
-        Play.Run("frames 250");
+        // While a gear changes, none of the four wheels is driven.
+        for (int frame = 0; frame < 250; frame++)
+        {
+            Play.Run("frames 1");
+            if (motor.isShifting) Assert.Equal(0f, motor.FrontLeftWheel.motorTorque + motor.FrontRightWheel.motorTorque + motor.BackLeftWheel.motorTorque + motor.BackRightWheel.motorTorque);
+        }
         Assert.True(motor.currentGear > 2);
         Assert.False(tcsLabel.enabled);
         Assert.Equal(0f, skid.volume);
@@ -301,7 +306,7 @@ public class RaceTests
         AssertOnly(fp, fp, front, follow);
 
         Play.RunTo(5);
-        Play.Run("key W down", "key V down", "frames 1", "key V up");
+        Play.Run("key W down", "key V down", "frames 1", "key V up", "frames 1");
         Assert.Same(follow, control.currentCamera);
         AssertOnly(follow, fp, front, follow);
         Play.Run("frames 100");
@@ -311,9 +316,10 @@ public class RaceTests
         Play.Run("key W up", "key S down", "frames 10");
         Assert.True(follow.GetComponent<SmoothFellow>().distance < distance);
 
-        Play.Run("key V down", "frames 1", "key V up");
+        Play.Run("key V down", "frames 1", "key V up", "frames 1");
         AssertOnly(front, fp, front, follow);
-        Play.Run("key V down", "frames 1", "key V up");
+        // A press in a paused frame, which runs no physics step, is taken by the first step after.
+        Play.Run("call MenuController OpenPauseMenu", "key V down", "frames 1", "key V up", "call MenuController ClosePauseMenu", "frames 1");
         AssertOnly(fp, fp, front, follow);
 
         Transform map = Play.Find("CameraParent/TrackMapCamera").transform;

@@ -59,9 +59,13 @@ public class ReplayTests
         List<GameObject> cars = new List<GameObject>();
         foreach (Transform t in new[] { 0, 1, 2, 3 }.Select(i => GameObject.FindGameObjectWithTag("CarsParent").transform.GetChild(i))) cars.Add(t.gameObject);
         List<ReplayInfo> recorded = cars[1].GetComponent<ReplayRecorder>().replayInfoList;
-        Assert.InRange(recorded.Count, 50, 70);
+        Assert.InRange(recorded.Count, 80, 82);
         Assert.Equal(recorded.Count, cars[1].transform.Find("WheelModels/RB/Wheel").GetComponent<ReplayRecorder>().replayInfoList.Count);
-        Play.Run("call ReplayController StartReplay", "frames 200");
+        ReplayCamera camera = Play.Find("ReplayGroup/Cameras/FellowCamera").GetComponent<ReplayCamera>();
+        Play.Run("call ReplayController StartReplay", "frames 1");
+        // The first step already stands each copy on its first recorded pose.
+        Assert.Equal(Pose(recorded, 0), Copies().GetChild(1).position);
+        Play.Run("frames 299");
 
         Assert.Equal(4, Copies().childCount);
         foreach (GameObject car in cars) Assert.False(car.activeSelf);
@@ -69,7 +73,6 @@ public class ReplayTests
         Assert.True(Play.Find("UIRoot/Replay").activeSelf);
         Assert.False(Play.Find("UIRoot/WrongWayWarning").activeSelf);
         Assert.False(Play.Find("UIRoot/FinishUI").activeSelf);
-        ReplayCamera camera = Play.Find("ReplayGroup/Cameras/FellowCamera").GetComponent<ReplayCamera>();
         Assert.True(camera.enabled && camera.gameObject.activeSelf);
         Assert.Same(Copies().GetChild(0), camera.target);
         ReplayPlayer copy = Copies().GetChild(1).GetComponent<ReplayPlayer>();
@@ -120,7 +123,7 @@ public class ReplayTests
     {
         Play.StartRace(0, 0);
         Play.RunTo(14);
-        Play.Run("call ReplayController StartReplay", "frames 500");
+        Play.Run("call ReplayController StartReplay", "frames 600");
         Assert.True(Copies().GetChild(1).position.z > 70);
         for (int i = 0; i < 4; i++) Assert.Equal(0, Copies().GetChild(i).GetComponent<LapInfo>().currentPointNumber);
     }

@@ -24,6 +24,7 @@ namespace GoogleMobileAds.Api
         public void LoadAd(AdRequest request) { loaded = true; }
         public bool IsLoaded() { return loaded; }
         public void Show() { shown = true; }
+        public void Destroy() { loaded = false; }
     }
 
     public class BannerView
@@ -34,7 +35,7 @@ namespace GoogleMobileAds.Api
         public BannerView(string adUnitId, AdSize size, AdPosition position) { this.position = position; }
         public void LoadAd(AdRequest request) { loaded = true; }
         public void Show() { visible = true; }
-        public void Hide() { visible = false; }
+        public void Destroy() { loaded = visible = false; }
     }
 }
 
