@@ -54,11 +54,11 @@ public class AICar : MonoBehaviour
         motor = GetComponent<CarMotor>();
 
         carControl.isAI = true;
-        carControl.keybordControl = false;
+        carControl.keyboardControl = false;
 
         carControl.accelerationOn = false;
 
-        targetPos = wpc.waytPointList[0].transform.position;
+        targetPos = wpc.wayPointList[0].transform.position;
 
         pointIndex = 0;
     }
@@ -74,14 +74,14 @@ public class AICar : MonoBehaviour
 
         if (dis < 10)
         {
-            if (pointIndex < wpc.waytPointList.Count - 1)
+            if (pointIndex < wpc.wayPointList.Count - 1)
             {
-                targetPos = wpc.waytPointList[pointIndex + 1].transform.position;
+                targetPos = wpc.wayPointList[pointIndex + 1].transform.position;
                 pointIndex++;
             }
             else
             {
-                targetPos = wpc.waytPointList[0].transform.position;
+                targetPos = wpc.wayPointList[0].transform.position;
                 pointIndex = 0;
             }
         }
@@ -91,7 +91,7 @@ public class AICar : MonoBehaviour
 
         // Index of the waypoint after the target; wraps to 0 when the target is the last one. With
         // 10 points, index 9 gives 0.
-        nextTargetPos = wpc.waytPointList[(pointIndex + 2) > wpc.waytPointList.Count ? 0 : (pointIndex + 1)].transform.position;
+        nextTargetPos = wpc.wayPointList[(pointIndex + 2) > wpc.wayPointList.Count ? 0 : (pointIndex + 1)].transform.position;
 
         // The wrong-way flag is refreshed only every fifth frame.
         if (Time.frameCount % 5 == 0)
@@ -114,22 +114,22 @@ public class AICar : MonoBehaviour
         {
             Debug.Log(gameObject.name + "错过路径点, 角度:" + angle2);
 
-            if (pointIndex < wpc.waytPointList.Count - 1)
+            if (pointIndex < wpc.wayPointList.Count - 1)
             {
-                targetPos = wpc.waytPointList[pointIndex + 1].transform.position;
+                targetPos = wpc.wayPointList[pointIndex + 1].transform.position;
                 pointIndex++;
             }
             else
             {
-                targetPos = wpc.waytPointList[0].transform.position;
+                targetPos = wpc.wayPointList[0].transform.position;
                 pointIndex = 0;
             }
         }
 
         // A maxSpeed of 0 means no limit. Otherwise the limit is maxSpeed/60*turnSpeed, so 60
         // gives 65.
-        if (wpc.waytPointList[pointIndex].GetComponent<WayPoint>().maxSpeed != 0 &&
-            motor.realSpeed > (((wpc.waytPointList[pointIndex].GetComponent<WayPoint>().maxSpeed) / 60f) * turnSpeed))
+        if (wpc.wayPointList[pointIndex].GetComponent<WayPoint>().maxSpeed != 0 &&
+            motor.realSpeed > (((wpc.wayPointList[pointIndex].GetComponent<WayPoint>().maxSpeed) / 60f) * turnSpeed))
         {
             carControl.breakFloat = 0.75f;
             carControl.accFloat = 0;

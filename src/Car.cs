@@ -9,7 +9,7 @@ public class Car
     public int level;
     public string desc;
     public string resourcePath;
-    public int housePower;
+    public int horsePower;
     public int weight;
     public int maxSpeed;
     public double accelerationTime;

@@ -57,7 +57,7 @@ public class CarControl : MonoBehaviour
 	public float breakFloat = 0;
 	
 	// 车手控制用的键盘
-	public bool keybordControl;
+	public bool keyboardControl;
 
 	// 使用重力感应器操控
 	public bool accelerationOn = false;
@@ -228,7 +228,7 @@ public class CarControl : MonoBehaviour
 			}
 
 			// 键盘控制车辆，用于测试
-			if(keybordControl)
+			if(keyboardControl)
 			{
 				// 按W前进
 				if(Input.GetKey (KeyCode.W))

@@ -51,7 +51,7 @@ public class CarManager
 						car.resourcePath=xn2.InnerText;
 						break;
 					case "HousePower":
-						car.housePower=int.Parse(xn2.InnerText);
+						car.horsePower=int.Parse(xn2.InnerText);
 						break;
 					case "Weight":
 						car.weight=int.Parse(xn2.InnerText);

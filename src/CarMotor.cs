@@ -77,8 +77,8 @@ public class CarMotor : MonoBehaviour
 		// Set in Awake so it is ready when Start sets the centre of mass.
 		rigidbody = GetComponent<Rigidbody>();
 	}
-	private WheelFrictionCurve backWheelCure;
-	private WheelFrictionCurve handBreakWheelCure;
+	private WheelFrictionCurve backWheelCurve;
+	private WheelFrictionCurve handBreakWheelCurve;
 	private bool isHandBreaking = false;
 	private bool isAI;
 	private GameObject backFire;
@@ -137,13 +137,13 @@ public class CarMotor : MonoBehaviour
 		tcs = GetComponent<TCS>();
 		// This is taken from the authored rear curve, which the handbrake swap must not have
 		// replaced yet.
-		backWheelCure = BackRightWheel.sidewaysFriction;
-		handBreakWheelCure = new WheelFrictionCurve();
-		handBreakWheelCure.extremumSlip = 0.2f;
-		handBreakWheelCure.extremumValue = 1f;
-		handBreakWheelCure.asymptoteSlip = 0.5f;
-		handBreakWheelCure.asymptoteValue = 0.75f;
-		handBreakWheelCure.stiffness = 0.75f;
+		backWheelCurve = BackRightWheel.sidewaysFriction;
+		handBreakWheelCurve = new WheelFrictionCurve();
+		handBreakWheelCurve.extremumSlip = 0.2f;
+		handBreakWheelCurve.extremumValue = 1f;
+		handBreakWheelCurve.asymptoteSlip = 0.5f;
+		handBreakWheelCurve.asymptoteValue = 0.75f;
+		handBreakWheelCurve.stiffness = 0.75f;
 
 
 		OffRoadForwardFC = new WheelFrictionCurve();
@@ -338,8 +338,8 @@ public class CarMotor : MonoBehaviour
 		{
 			BackLeftWheel.brakeTorque = maxBreakTorque * 2;
 			BackRightWheel.brakeTorque = maxBreakTorque * 2;
-			BackLeftWheel.sidewaysFriction = handBreakWheelCure;
-			BackRightWheel.sidewaysFriction = handBreakWheelCure;
+			BackLeftWheel.sidewaysFriction = handBreakWheelCurve;
+			BackRightWheel.sidewaysFriction = handBreakWheelCurve;
 			if (!isHandBreaking)
 			{
 				isHandBreaking = true;
@@ -351,8 +351,8 @@ public class CarMotor : MonoBehaviour
 		{
 			isHandBreaking = false;
 			// This restores the curve captured in Start before any swap.
-			BackLeftWheel.sidewaysFriction = backWheelCure;
-			BackRightWheel.sidewaysFriction = backWheelCure;
+			BackLeftWheel.sidewaysFriction = backWheelCurve;
+			BackRightWheel.sidewaysFriction = backWheelCurve;
 		}
 	}
 	

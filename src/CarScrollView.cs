@@ -15,7 +15,7 @@ public class CarScrollView : MonoBehaviour {
     }
 
     void OnEnable(){
-        RefushAllCarUI();
+        RefreshAllCarUI();
     }
 
     /// <summary>
@@ -42,7 +42,7 @@ public class CarScrollView : MonoBehaviour {
 
     }
 
-    public void RefushAllCarUI(){
+    public void RefreshAllCarUI(){
         CleanGrid();
 
         int carCount = 0;
@@ -71,7 +71,7 @@ public class CarScrollView : MonoBehaviour {
                     break;
             }
             newCarUI.transform.FindChild("PowerLabel")
-                .gameObject.GetComponent<UILabel>().text = ""+kvp.Value.housePower+" BHP";
+                .gameObject.GetComponent<UILabel>().text = ""+kvp.Value.horsePower+" BHP";
             newCarUI.transform.FindChild("WeightLabel")
                 .gameObject.GetComponent<UILabel>().text = ""+kvp.Value.weight+"KG";
             // Thumbnail path is built from the car name, e.g. a car named "GT" loads

@@ -20,8 +20,8 @@ public class DirectionCheck : MonoBehaviour
 	void Update ()
 	{
 		int current = lapInfo.currentPointNumber;
-		int next = current + 1 < wpc.waytPointList.Count ? current + 1 : 0;
-		Vector3 trackDirection = wpc.waytPointList [next].transform.position - wpc.waytPointList [current].transform.position;
+		int next = current + 1 < wpc.wayPointList.Count ? current + 1 : 0;
+		Vector3 trackDirection = wpc.wayPointList [next].transform.position - wpc.wayPointList [current].transform.position;
 		warningLabel.enabled = Vector3.Angle (trackDirection, transform.forward) > 90;
 	}
 }

@@ -17,7 +17,7 @@ public class GameController : MonoBehaviour {
 	public ControlType controlType;
 	public float _raceBeginTime;
 	private GameObject StartCount;
-	public int curentCount;
+	public int currentCount;
 	public float CountBeginTime;
 	public bool isCounting;
 	public AudioClip countAudio;
@@ -51,7 +51,7 @@ public class GameController : MonoBehaviour {
 		// Hidden until Finished is called.
 		FinishUI.SetActive (false);
 
-		curentCount = 0;
+		currentCount = 0;
 		StartCount = FindObjectOfType<UIRoot>().transform.FindChild("StartCount").gameObject;
 		StartCount.SetActive(false);
 		lapNumber = RaceInfo.GetInstance ().lapNumber;
@@ -71,38 +71,38 @@ public class GameController : MonoBehaviour {
 		if (isCounting) {
 			StartCount.SetActive(true);
 			// Each step is timed from CountBeginTime: "3" at 3 s, "2" at 4 s, "1" at 5 s, Start at
-			// 6 s, hidden at 8 s. curentCount keeps each step firing once.
-			if (curentCount == 0 && Time.time - CountBeginTime > 3.0f) {
-				curentCount = 1;
+			// 6 s, hidden at 8 s. currentCount keeps each step firing once.
+			if (currentCount == 0 && Time.time - CountBeginTime > 3.0f) {
+				currentCount = 1;
 				StartCount.transform.FindChild("CountLabel").gameObject.GetComponent<UILabel>().text = "3";
 				StartCount.transform.FindChild("CountLabel").gameObject.GetComponent<UILabel>().color = new Color (1,1,1,0.8f);
 
 				GameObject.FindGameObjectWithTag("AudioSource").GetComponent<AudioSource>().PlayOneShot(countAudio);
-			} else if (curentCount == 1 && Time.time - CountBeginTime > 4.0f) {
-				curentCount = 2;
+			} else if (currentCount == 1 && Time.time - CountBeginTime > 4.0f) {
+				currentCount = 2;
 				StartCount.transform.FindChild("CountLabel").gameObject.GetComponent<UILabel>().text = "2";
 				StartCount.transform.FindChild("CountLabel").gameObject.GetComponent<UILabel>().color = new Color (1,1,1,0.8f);
 				GameObject.FindGameObjectWithTag("AudioSource").GetComponent<AudioSource>().PlayOneShot(countAudio);
-			} else if (curentCount == 2 && Time.time - CountBeginTime > 5.0f) {
-				curentCount = 3;
+			} else if (currentCount == 2 && Time.time - CountBeginTime > 5.0f) {
+				currentCount = 3;
 				StartCount.transform.FindChild("CountLabel").gameObject.GetComponent<UILabel>().text = "1";
 				StartCount.transform.FindChild("CountLabel").gameObject.GetComponent<UILabel>().color = new Color (1,1,1,0.8f);
 				GameObject.FindGameObjectWithTag("AudioSource").GetComponent<AudioSource>().PlayOneShot(countAudio);
-			} else if (curentCount == 3 && Time.time - CountBeginTime > 6.0f) {
-				curentCount = 4;
+			} else if (currentCount == 3 && Time.time - CountBeginTime > 6.0f) {
+				currentCount = 4;
 				StartCount.transform.FindChild("CountLabel").gameObject.GetComponent<UILabel>().text = "Start";
 
 				GameObject.FindGameObjectWithTag("AudioSource").GetComponent<AudioSource>().PlayOneShot(startAudio);
 				// Cars may move from here; the lap timers only start a second later.
 				raceBegin = true;
 				raceBeginTime = Time.time;
-			} else if (curentCount == 4 && Time.time - CountBeginTime > 7.0f) {
+			} else if (currentCount == 4 && Time.time - CountBeginTime > 7.0f) {
 				StartCount.transform.FindChild("CountLabel").gameObject.GetComponent<UILabel>().color = new Color (1,1,1,0);
 				// Player lap and race timing start at 7 s, one second after raceBegin.
 				GameObject.FindGameObjectWithTag("Player").GetComponent<LapInfo> ().lapBeginTime = Time.time;
 				GameObject.FindGameObjectWithTag("Player").GetComponent<LapInfo> ().raceBeginTime = Time.time;
-				curentCount = 5;
-			} else if (curentCount == 5 && Time.time - CountBeginTime > 8.0f) {
+				currentCount = 5;
+			} else if (currentCount == 5 && Time.time - CountBeginTime > 8.0f) {
 				StartCount.SetActive(false);
 				isCounting = false;
 			}
@@ -243,25 +243,25 @@ public class GameController : MonoBehaviour {
 		switch (controlType) {
 		case ControlType.Acc:
 			GameObject.FindGameObjectWithTag ("Player").GetComponent<CarControl> ().accelerationOn = true;
-			GameObject.FindGameObjectWithTag ("Player").GetComponent<CarControl> ().keybordControl = false;
+			GameObject.FindGameObjectWithTag ("Player").GetComponent<CarControl> ().keyboardControl = false;
 			FindObjectOfType<UIRoot> ().transform.FindChild ("Control").FindChild ("AccelerometerControl").gameObject.SetActive (true);
 			FindObjectOfType<UIRoot> ().transform.FindChild ("Control").FindChild ("JoyStickControl").gameObject.SetActive (false);
 			break;
 		case ControlType.Joy:
 			GameObject.FindGameObjectWithTag ("Player").GetComponent<CarControl> ().accelerationOn = false;
-			GameObject.FindGameObjectWithTag ("Player").GetComponent<CarControl> ().keybordControl = false;
+			GameObject.FindGameObjectWithTag ("Player").GetComponent<CarControl> ().keyboardControl = false;
 			FindObjectOfType<UIRoot> ().transform.FindChild ("Control").FindChild ("AccelerometerControl").gameObject.SetActive (false);
 			FindObjectOfType<UIRoot> ().transform.FindChild ("Control").FindChild ("JoyStickControl").gameObject.SetActive (true);
 			break;
 		case ControlType.KeyBoard:
 			GameObject.FindGameObjectWithTag ("Player").GetComponent<CarControl> ().accelerationOn = false;
-			GameObject.FindGameObjectWithTag ("Player").GetComponent<CarControl> ().keybordControl = true;
+			GameObject.FindGameObjectWithTag ("Player").GetComponent<CarControl> ().keyboardControl = true;
 			FindObjectOfType<UIRoot> ().transform.FindChild ("Control").FindChild ("AccelerometerControl").gameObject.SetActive (false);
 			FindObjectOfType<UIRoot> ().transform.FindChild ("Control").FindChild ("JoyStickControl").gameObject.SetActive (false);
 			break;
 		default:
 			GameObject.FindGameObjectWithTag ("Player").GetComponent<CarControl> ().accelerationOn = true;
-			GameObject.FindGameObjectWithTag ("Player").GetComponent<CarControl> ().keybordControl = false;
+			GameObject.FindGameObjectWithTag ("Player").GetComponent<CarControl> ().keyboardControl = false;
 			FindObjectOfType<UIRoot> ().transform.FindChild ("Control").FindChild ("AccelerometerControl").gameObject.SetActive (true);
 			FindObjectOfType<UIRoot> ().transform.FindChild ("Control").FindChild ("JoyStickControl").gameObject.SetActive (false);
 			break;

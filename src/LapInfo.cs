@@ -25,8 +25,8 @@ public class LapInfo : MonoBehaviour
 		if (GetComponent<ReplayPlayer> ().isReplay) {
 			return;
 		}
-		int next = currentPointNumber + 1 < wpc.waytPointList.Count ? currentPointNumber + 1 : 0;
-		if (Vector3.Distance (transform.position, wpc.waytPointList [next].transform.position) < 10) {
+		int next = currentPointNumber + 1 < wpc.wayPointList.Count ? currentPointNumber + 1 : 0;
+		if (Vector3.Distance (transform.position, wpc.wayPointList [next].transform.position) < 10) {
 			currentPointNumber = next;
 			// Moving on from the last waypoint to waypoint 0 completes a lap.
 			if (next == 0) {

@@ -31,12 +31,12 @@ public class MeshDeform : MonoBehaviour {
 		meshPoints = bodyMesh.vertices;								//ボディー用メッシュの頂点座標を取得 
 	}
 
-	void MeshCrash( Vector3 crashPoint , float crashRadius , float crashForece ) {	//メッシュ破壊処理
+	void MeshCrash( Vector3 crashPoint , float crashRadius , float crashForce ) {	//メッシュ破壊処理
 		// The radius is capped at 0.8 and the force at 0.15, which bounds how much a single
 		// contact can deform the body.
 		crashRadius = crashRadius>0.8f?0.8f:crashRadius;
-		crashForece = crashForece>0.15f?0.15f:crashForece;
-		                                                            //引数 crashPoint（ぶつかった座標） crashRadius（衝突半径） crashForece（衝突力）
+		crashForce = crashForce>0.15f?0.15f:crashForce;
+		                                                            //引数 crashPoint（ぶつかった座標） crashRadius（衝突半径） crashForce（衝突力）
 		Vector3 point = Vector3.zero;							//座標を一時保管する変数
 		float distance = 0;								//距離を一時保管する変数
 
@@ -50,7 +50,7 @@ public class MeshDeform : MonoBehaviour {
 			}
 			// Each vertex moves toward the local origin by force × (1 - distance / radius). The push
 			// is greatest at the impact point and fades to zero at the edge of the radius.
-			meshPoints[i] = meshPoints[i] + (-meshPoints[i].normalized * crashForece * (1 - distance/crashRadius));			//頂点座標の再計算 
+			meshPoints[i] = meshPoints[i] + (-meshPoints[i].normalized * crashForce * (1 - distance/crashRadius));			//頂点座標の再計算 
 
 		}
 		bodyMesh.vertices = meshPoints;									//ボディーメッシュに頂点座標を設定 

@@ -27,7 +27,7 @@ public class RaceController : MonoBehaviour
 
 	private GameObject StartCount;
 	
-	public int curentCount = 0;
+	public int currentCount = 0;
 	
 	public float countTime = 4;
 	
@@ -69,7 +69,7 @@ public class RaceController : MonoBehaviour
 			Destroy (GameObject.FindGameObjectWithTag ("CarsParent").transform.GetChild (i).gameObject);
 		}
 
-		curentCount = 0;
+		currentCount = 0;
 		// Starts with a fully opaque black mask over the scene.
 		FindObjectOfType<UIRoot>().transform.FindChild("BlackMask").gameObject.GetComponent<UITexture>().alpha=1;
 		ChangeResolution ();
@@ -133,33 +133,33 @@ public class RaceController : MonoBehaviour
 		if (isCounting) {
 			
 			StartCount.SetActive (true);
-			if (curentCount == 0 && Time.time - CountBeginTime > 1.0) {
+			if (currentCount == 0 && Time.time - CountBeginTime > 1.0) {
 				isRecording=true;
-				curentCount = 1;
+				currentCount = 1;
 				StartCount.transform.FindChild ("CountLabel").gameObject.GetComponent<UILabel> ().text = "3";
 				StartCount.transform.FindChild ("CountLabel").gameObject.GetComponent<UILabel> ().color = new Color (1f, 1f, 1f, 0.8f);
 				GameObject.FindGameObjectWithTag ("AudioSource").GetComponent<AudioSource> ().PlayOneShot (countAudio);
-			} else if (curentCount == 1 && Time.time - CountBeginTime > 2.0f) {
+			} else if (currentCount == 1 && Time.time - CountBeginTime > 2.0f) {
 				
-				curentCount = 2;
+				currentCount = 2;
 				StartCount.transform.FindChild ("CountLabel").gameObject.GetComponent<UILabel> ().text = "2";
 				StartCount.transform.FindChild ("CountLabel").gameObject.GetComponent<UILabel> ().color = new Color (1f, 1f, 1f, 0.8f);
 				GameObject.FindGameObjectWithTag ("AudioSource").GetComponent<AudioSource> ().PlayOneShot (countAudio);
-			} else if (curentCount == 2 && Time.time - CountBeginTime > 3.0f) {
+			} else if (currentCount == 2 && Time.time - CountBeginTime > 3.0f) {
 				
-				curentCount = 3;
+				currentCount = 3;
 				StartCount.transform.FindChild ("CountLabel").gameObject.GetComponent<UILabel> ().text = "1";
 				StartCount.transform.FindChild ("CountLabel").gameObject.GetComponent<UILabel> ().color = new Color (1f, 1f, 1f, 0.8f);
 				GameObject.FindGameObjectWithTag ("AudioSource").GetComponent<AudioSource> ().PlayOneShot (countAudio);
-			} else if (curentCount == 3 && Time.time - CountBeginTime > 4.0f) {
+			} else if (currentCount == 3 && Time.time - CountBeginTime > 4.0f) {
 				
-				curentCount = 4;
+				currentCount = 4;
 				StartCount.transform.FindChild ("CountLabel").gameObject.GetComponent<UILabel> ().color = new Color (1f, 1f, 1f, 0f);
 				StartCount.transform.GetChild(0).gameObject.GetComponent<UI2DSprite>().color = new Color (1, 1, 1, 0.8f);
 				GameObject.FindGameObjectWithTag ("AudioSource").GetComponent<AudioSource> ().PlayOneShot (startAudio);
 				raceBegin = true;
 				raceBeginTime = Time.time;
-			} else if (curentCount == 4 && Time.time - CountBeginTime > 5.0f) {
+			} else if (currentCount == 4 && Time.time - CountBeginTime > 5.0f) {
 				StartCount.SetActive (false);
 				isCounting = false;
 				// Lap timing starts when the overlay hides, one second after raceBegin is set.
@@ -278,25 +278,25 @@ public class RaceController : MonoBehaviour
 		switch (controlType) {
 		case ControlType.Acc:
 			GameObject.FindGameObjectWithTag ("Player").GetComponent<CarControl> ().accelerationOn = true;
-			GameObject.FindGameObjectWithTag ("Player").GetComponent<CarControl> ().keybordControl = false;
+			GameObject.FindGameObjectWithTag ("Player").GetComponent<CarControl> ().keyboardControl = false;
 			FindObjectOfType<UIRoot>().transform.FindChild ("Control").FindChild("AccelerometerControl").gameObject.SetActive(true);
 			FindObjectOfType<UIRoot>().transform.FindChild ("Control").FindChild("JoyStickControl").gameObject.SetActive(false);
 			break;
 		case ControlType.Joy:
 			GameObject.FindGameObjectWithTag ("Player").GetComponent<CarControl> ().accelerationOn = false;
-			GameObject.FindGameObjectWithTag ("Player").GetComponent<CarControl> ().keybordControl = false;
+			GameObject.FindGameObjectWithTag ("Player").GetComponent<CarControl> ().keyboardControl = false;
 			FindObjectOfType<UIRoot>().transform.FindChild ("Control").FindChild("AccelerometerControl").gameObject.SetActive(false);
 			FindObjectOfType<UIRoot>().transform.FindChild ("Control").FindChild("JoyStickControl").gameObject.SetActive(true);
 			break;
 		case ControlType.KeyBoard:
 			GameObject.FindGameObjectWithTag ("Player").GetComponent<CarControl> ().accelerationOn = false;
-			GameObject.FindGameObjectWithTag ("Player").GetComponent<CarControl> ().keybordControl = true;
+			GameObject.FindGameObjectWithTag ("Player").GetComponent<CarControl> ().keyboardControl = true;
 			FindObjectOfType<UIRoot>().transform.FindChild ("Control").FindChild("AccelerometerControl").gameObject.SetActive(false);
 			FindObjectOfType<UIRoot>().transform.FindChild ("Control").FindChild("JoyStickControl").gameObject.SetActive(false);
 			break;
 		default:
 			GameObject.FindGameObjectWithTag ("Player").GetComponent<CarControl> ().accelerationOn = true;
-			GameObject.FindGameObjectWithTag ("Player").GetComponent<CarControl> ().keybordControl = false;
+			GameObject.FindGameObjectWithTag ("Player").GetComponent<CarControl> ().keyboardControl = false;
 			FindObjectOfType<UIRoot>().transform.FindChild("Control").FindChild("AccelerometerControl").gameObject.SetActive(true);
 			FindObjectOfType<UIRoot>().transform.FindChild("Control").FindChild("JoyStickControl").gameObject.SetActive(false);
 			break;

@@ -19,7 +19,7 @@ public class ReplayCamera : MonoBehaviour {
 		if(target != null)
 			transform.position = target.position + target.forward * 10 - target.right * 8;
 		camera = GetComponent<Camera>();
-		waypointList = FindObjectOfType<WayPointController>().waytPointList;
+		waypointList = FindObjectOfType<WayPointController>().wayPointList;
 
 	}
 
@@ -61,7 +61,7 @@ public class ReplayCamera : MonoBehaviour {
 			bool foundSuitablePosition = false;
 			// Uses the first waypoint within 110 units that lies within 40 degrees of the car's
 			// heading, so the camera waits ahead of the car.
-			for(int i = 0; i<FindObjectOfType<WayPointController>().waytPointList.Count; i++){
+			for(int i = 0; i<FindObjectOfType<WayPointController>().wayPointList.Count; i++){
 				if((waypointList[i].transform.position - target.transform.position).magnitude < 110f){
 					float deltaAngle = Vector3.Angle( waypointList[i].transform.position - target.position, target.forward );
 					if(deltaAngle < 40){

@@ -14,7 +14,7 @@ public class TrackScrollView : MonoBehaviour {
     }
 
     void OnEnable(){
-        RefushAllTrackUI();
+        RefreshAllTrackUI();
     }
 
     /// <summary>
@@ -35,7 +35,7 @@ public class TrackScrollView : MonoBehaviour {
 
     }
 
-    public void RefushAllTrackUI(){
+    public void RefreshAllTrackUI(){
         CleanGrid();
 
         int trackCount = 0;

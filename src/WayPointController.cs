@@ -6,12 +6,12 @@ using System.Collections.Generic;
 /// </summary>
 public class WayPointController : MonoBehaviour
 {
-	public List<GameObject> waytPointList = new List<GameObject>();
+	public List<GameObject> wayPointList = new List<GameObject>();
 
 	void Awake ()
 	{
 		for (int i = 0; i < transform.childCount; i++) {
-			waytPointList.Add (transform.GetChild (i).gameObject);
+			wayPointList.Add (transform.GetChild (i).gameObject);
 		}
 	}
 }

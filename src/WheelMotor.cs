@@ -16,7 +16,7 @@ public class WheelMotor : MonoBehaviour {
 	private float fraction;
 	public float wheelLoad = 1000;
 	private float drag;
-	public float dragFacttor = 0.1f;
+	public float dragFactor = 0.1f;
 	private float rollingResistance;
 	private float F;
 	public float cRR = 0.01f;
@@ -30,7 +30,7 @@ public class WheelMotor : MonoBehaviour {
 
 	void Start () {
 		motorTest = transform.parent.gameObject.GetComponent<MotorTest>();
-		dragFacttor = motorTest.dragFacttor;
+		dragFactor = motorTest.dragFactor;
 		// drag is still zero at this point, so cRR becomes zero here.
 		cRR = drag * 30;
 	}
@@ -52,7 +52,7 @@ public class WheelMotor : MonoBehaviour {
 			Break = Input.GetAxis ("Vertical");		
 				}
 		// Quadratic drag that keeps the sign of v: -k·v·|v|.
-		drag = -dragFacttor * v * ( v > 0 ? v : -v);
+		drag = -dragFactor * v * ( v > 0 ? v : -v);
 		// Net longitudinal force: drive torque × efficiency / radius × throttle, plus drag,
 		// rolling resistance and brake, with Break being negative or zero.
 		F = motorTest.GetTorque (motorTest._RPM) * efficiency / r * Throttle+drag+(-wheelLoad*g * cRR) + (Break * breakForce);

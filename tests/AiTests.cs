@@ -4,7 +4,7 @@ using Xunit;
 
 public class AiTests
 {
-    static List<GameObject> WayPoints() { return Object.FindObjectOfType<WayPointController>().waytPointList; }
+    static List<GameObject> WayPoints() { return Object.FindObjectOfType<WayPointController>().wayPointList; }
 
     /// <summary>Holds a car at a pose with a set velocity along its heading.</summary>
     static void Pose(GameObject car, Vector3 position, float yaw, float speed)

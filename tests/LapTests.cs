@@ -4,7 +4,7 @@ using Xunit;
 
 public class LapTests
 {
-    static List<GameObject> WayPoints() { return Object.FindObjectOfType<WayPointController>().waytPointList; }
+    static List<GameObject> WayPoints() { return Object.FindObjectOfType<WayPointController>().wayPointList; }
 
     [Fact]
     public void AiCarsLapTheTrackAndTakePlacesWhileThePlayerStands()
@@ -138,7 +138,7 @@ public class LapTests
         finally { Play.Run("call MenuController SwitchAutoDrive"); }
         Play.Run("frames 1");
         Assert.False(player.GetComponent<AICar>().enabled || control.isAI);
-        Assert.True(control.keybordControl);
+        Assert.True(control.keyboardControl);
         Play.Run("key W down", "frames 5");
         Assert.Equal(1, control.accFloat);
     }

@@ -85,7 +85,7 @@ public class MainMenuTests
         {
             Car car = CarManager.GetInstance().carDic[grid.GetChild(i).GetComponent<CarUI>().id];
             Assert.Equal(forms[car.driveForm], grid.GetChild(i).Find("DriveFormLabel").GetComponent<UILabel>().text);
-            Assert.Equal(car.housePower + " BHP", grid.GetChild(i).Find("PowerLabel").GetComponent<UILabel>().text);
+            Assert.Equal(car.horsePower + " BHP", grid.GetChild(i).Find("PowerLabel").GetComponent<UILabel>().text);
             Assert.Equal(car.weight + "KG", grid.GetChild(i).Find("WeightLabel").GetComponent<UILabel>().text);
             Assert.Equal(car.name + "Thum", grid.GetChild(i).Find("CarThum").GetComponent<UI2DSprite>().sprite2D.name);
         }

@@ -208,7 +208,7 @@ public class RaceTests
         CarControl control = player.GetComponent<CarControl>();
         CarMotor motor = player.GetComponent<CarMotor>();
         Play.RunTo(5);
-        control.keybordControl = false;
+        control.keyboardControl = false;
         control.steeringFloat = 0.05f;
         Play.Run("frames 1");
         Assert.Equal(0.05f * motor.maxSteerAngle, motor.steerAngle, 3);
