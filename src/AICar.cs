@@ -28,7 +28,7 @@ public class AICar : MonoBehaviour
     LayerMask wallCheckRayMask;
 
     RaycastHit hit;
-    RaycastHit hit2;
+    RaycastHit sideHit;
 
     public GameObject aiUI;
 
@@ -182,11 +182,11 @@ public class AICar : MonoBehaviour
 
         // Three 2-unit rays to the left, at the middle and 2 fore and aft. A hit on this car
         // itself does not count.
-        if (Physics.Raycast(transform.position, -transform.right, out hit2, 2f, carCheckRayMask)
-            || Physics.Raycast(transform.position + transform.forward * 2f, -transform.right, out hit2, 2f, carCheckRayMask)
-            || Physics.Raycast(transform.position - transform.forward * 2f, -transform.right, out hit2, 2f, carCheckRayMask))
+        if (Physics.Raycast(transform.position, -transform.right, out sideHit, 2f, carCheckRayMask)
+            || Physics.Raycast(transform.position + transform.forward * 2f, -transform.right, out sideHit, 2f, carCheckRayMask)
+            || Physics.Raycast(transform.position - transform.forward * 2f, -transform.right, out sideHit, 2f, carCheckRayMask))
         {
-            if (hit2.collider.gameObject.Equals(gameObject))
+            if (sideHit.collider.gameObject.Equals(gameObject))
             {
                 return false;
             }

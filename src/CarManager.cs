@@ -24,46 +24,46 @@ public class CarManager
 		if (carDic.Count > 0) {
 			return;
 		}
-		XmlDocument xmlDoc1 = new XmlDocument ();
-		xmlDoc1.LoadXml (Resources.Load ("XML/Cars").ToString ());
-		XmlNodeList xmlNodes = xmlDoc1.SelectSingleNode ("CarList").ChildNodes;
-		foreach (XmlElement xn1 in xmlNodes) {
+		XmlDocument xmlDoc = new XmlDocument ();
+		xmlDoc.LoadXml (Resources.Load ("XML/Cars").ToString ());
+		XmlNodeList xmlNodes = xmlDoc.SelectSingleNode ("CarList").ChildNodes;
+		foreach (XmlElement carNode in xmlNodes) {
 			Debug.Log ("CarManager_Init xmlData");
 			Car car = new Car();
 			
 
 				// Unknown element names are ignored; number fields throw on bad text.
-				foreach (XmlElement xn2 in xn1){
-					switch(xn2.Name){
+				foreach (XmlElement fieldNode in carNode){
+					switch(fieldNode.Name){
 					case "Name":
-						car.name=xn2.InnerText;
+						car.name=fieldNode.InnerText;
 						break;
 					case "Price":
-						car.price=int.Parse(xn2.InnerText);
+						car.price=int.Parse(fieldNode.InnerText);
 						break;
 					case "Level":
-						car.level=int.Parse(xn2.InnerText);
+						car.level=int.Parse(fieldNode.InnerText);
 						break;
 					case "Desc":
-						car.desc=xn2.InnerText;
+						car.desc=fieldNode.InnerText;
 						break;
 					case "ResourcePath":
-						car.resourcePath=xn2.InnerText;
+						car.resourcePath=fieldNode.InnerText;
 						break;
 					case "HousePower":
-						car.horsePower=int.Parse(xn2.InnerText);
+						car.horsePower=int.Parse(fieldNode.InnerText);
 						break;
 					case "Weight":
-						car.weight=int.Parse(xn2.InnerText);
+						car.weight=int.Parse(fieldNode.InnerText);
 						break;
 					case "MaxSpeed":
-						car.maxSpeed=int.Parse(xn2.InnerText);
+						car.maxSpeed=int.Parse(fieldNode.InnerText);
 						break;
 					case "AccelerationTime":
-						car.accelerationTime=double.Parse(xn2.InnerText, System.Globalization.CultureInfo.InvariantCulture);
+						car.accelerationTime=double.Parse(fieldNode.InnerText, System.Globalization.CultureInfo.InvariantCulture);
 						break;
 					case "DriveForm":
-						car.driveForm=int.Parse(xn2.InnerText);
+						car.driveForm=int.Parse(fieldNode.InnerText);
 						break;
 
 
@@ -71,7 +71,7 @@ public class CarManager
 
 				}
 
-			car.id=int.Parse(xn1.GetAttribute("id"));
+			car.id=int.Parse(carNode.GetAttribute("id"));
 			// A repeated id throws on Add, leaving the cars read before it in the dictionary.
 			carDic.Add(car.id,car);
 

@@ -220,10 +220,10 @@ public class CarMotor : MonoBehaviour
 			}
 			// The rpm gauge never drops below a random 9.5–10.5% of maxRpm, so it flickers near
 			// idle (about 665–735 at 7000).
-			float maxPointFive = Random.Range(0.095f, 0.105f);
-			rpmLabel.text = Mathf.RoundToInt(((rpm / maxRpm < maxPointFive ? maxPointFive : rpm / maxRpm))*maxRpm).ToString();
+			float minRpmShare = Random.Range(0.095f, 0.105f);
+			rpmLabel.text = Mathf.RoundToInt(((rpm / maxRpm < minRpmShare ? minRpmShare : rpm / maxRpm))*maxRpm).ToString();
 			// Full scale is 240 degrees. The negative z turns the needle clockwise.
-			rpmNeedle.transform.localEulerAngles = -Vector3.forward * (rpm / maxRpm < maxPointFive ? maxPointFive : rpm / maxRpm) * 240;
+			rpmNeedle.transform.localEulerAngles = -Vector3.forward * (rpm / maxRpm < minRpmShare ? minRpmShare : rpm / maxRpm) * 240;
 			speedNeedle.transform.localEulerAngles = -Vector3.forward * (realSpeed / maxSpeed) * 240;
 		}
 		// Pitch runs from 0.5 at zero rpm to 1.0 at maxRpm.

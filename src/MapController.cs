@@ -40,8 +40,8 @@ public class MapController : MonoBehaviour
 	
 	private void GenerateRaceLine ()
 	{
-		GameObject RacelLines = new GameObject ();
-		RacelLines.name="RacelLines";
+		GameObject raceLines = new GameObject ();
+		raceLines.name="RaceLines";
 		
 		Transform[] wayPoints = new Transform[wayPointParent.transform.childCount];
 		for (int i = 0; i < wayPointParent.transform.childCount; i++) {
@@ -63,25 +63,25 @@ public class MapController : MonoBehaviour
 		
 		if (Prefab != null) {
 			for (int i = 0; i < points.Length; i++) {
-				GameObject newCar = GameObject.Instantiate (Prefab)as GameObject;
-				newCar.transform.parent = RacelLines.transform;
+				GameObject marker = GameObject.Instantiate (Prefab)as GameObject;
+				marker.transform.parent = raceLines.transform;
 				
 				// Casts from 5 units above each point down for at most 10 units, so ground more
 				// than 5 below the point is missed and hit keeps its previous value.
 				Physics.Raycast (points [i]+Vector3.up*5, Vector3.down, out hit, 10, layerMask);
-				newCar.transform.localPosition = hit.point+Vector3.up*0.05f;
+				marker.transform.localPosition = hit.point+Vector3.up*0.05f;
 				
 				// The last two points both face the first point, closing the loop.
 				if(i+1<points.Length-1) {
-					newCar.transform.LookAt(points [i + 1]+Vector3.up*0.05f);
+					marker.transform.LookAt(points [i + 1]+Vector3.up*0.05f);
 				}else{
-					newCar.transform.LookAt(points [0]+Vector3.up*0.05f);
+					marker.transform.LookAt(points [0]+Vector3.up*0.05f);
 				}
 
 				
 				// The z rotation is the slope angle of the ground, taken from the hit normal.
-				newCar.transform.localEulerAngles = new Vector3 (newCar.transform.localEulerAngles.x
-				                                                 ,newCar.transform.localEulerAngles.y
+				marker.transform.localEulerAngles = new Vector3 (marker.transform.localEulerAngles.x
+				                                                 ,marker.transform.localEulerAngles.y
 				                                                 ,Vector3.Angle (hit.normal, Vector3.up));
 			}
 		}

@@ -24,7 +24,7 @@ public class ReplayController : MonoBehaviour
     GameObject car2Copy;
     GameObject car3Copy;
     GameObject car4Copy;
-    private Camera ReplayCamera;
+    private Camera replayCamera;
 
     void Awake()
     {
@@ -37,8 +37,8 @@ public class ReplayController : MonoBehaviour
 
         // The follow camera is looked up once here and kept inactive until StartReplay switches to
         // it.
-        ReplayCamera = GameObject.FindGameObjectWithTag("ReplayGroup").transform.FindChild("Cameras").FindChild("FellowCamera").gameObject.GetComponent<Camera>();
-        ReplayCamera.gameObject.SetActive(false);
+        replayCamera = GameObject.FindGameObjectWithTag("ReplayGroup").transform.FindChild("Cameras").FindChild("FellowCamera").gameObject.GetComponent<Camera>();
+        replayCamera.gameObject.SetActive(false);
     }
 
     public static ReplayController GetInstance()
@@ -158,19 +158,19 @@ public class ReplayController : MonoBehaviour
 
         // Starting the camera at the copy's position avoids a sweep across the track on the first
         // frame.
-        ReplayCamera.transform.position = car1Copy.transform.position;
-        ReplayCamera.gameObject.GetComponent<SmoothFellow>().target = car1Copy.transform;
-        ReplayCamera.gameObject.GetComponent<SmoothFellow>().distance = 3.5f;
-        ReplayCamera.gameObject.GetComponent<SmoothFellow>().eulerZ = 0f;   ///摄像机受到车辆水平放向的影响程度
-        ReplayCamera.gameObject.GetComponent<SmoothFellow>().height = 1.6f;
-        ReplayCamera.gameObject.GetComponent<SmoothFellow>().heightDamping = 0.05f;
-        ReplayCamera.gameObject.GetComponent<SmoothFellow>().rotationDamping = 0.6f;
+        replayCamera.transform.position = car1Copy.transform.position;
+        replayCamera.gameObject.GetComponent<SmoothFellow>().target = car1Copy.transform;
+        replayCamera.gameObject.GetComponent<SmoothFellow>().distance = 3.5f;
+        replayCamera.gameObject.GetComponent<SmoothFellow>().eulerZ = 0f;   ///摄像机受到车辆水平放向的影响程度
+        replayCamera.gameObject.GetComponent<SmoothFellow>().height = 1.6f;
+        replayCamera.gameObject.GetComponent<SmoothFellow>().heightDamping = 0.05f;
+        replayCamera.gameObject.GetComponent<SmoothFellow>().rotationDamping = 0.6f;
 
         // SmoothFellow is configured above but left disabled. The ReplayCamera component does the
         // following.
-        ReplayCamera.gameObject.GetComponent<SmoothFellow>().enabled = false;
-        ReplayCamera.gameObject.GetComponent<ReplayCamera>().enabled = true;
-        ReplayCamera.gameObject.GetComponent<ReplayCamera>().target = car1Copy.transform;
+        replayCamera.gameObject.GetComponent<SmoothFellow>().enabled = false;
+        replayCamera.gameObject.GetComponent<ReplayCamera>().enabled = true;
+        replayCamera.gameObject.GetComponent<ReplayCamera>().target = car1Copy.transform;
 
         // Live cars are deactivated, so their ReplayRecorder Update stops and their lists stop
         // growing during playback.
@@ -180,7 +180,7 @@ public class ReplayController : MonoBehaviour
         }
 
         GameObject.FindGameObjectWithTag("CameraParent").transform.GetChild(0).gameObject.SetActive(false);
-        ReplayCamera.gameObject.SetActive(true);
+        replayCamera.gameObject.SetActive(true);
         // Restores normal speed in case the game was paused, since the pause menu is hidden next.
         Time.timeScale = 1;
         GameObject.FindObjectOfType<UIRoot>().transform.FindChild("Menu").FindChild("PauseMenu").gameObject.SetActive(false);
@@ -214,7 +214,7 @@ public class ReplayController : MonoBehaviour
         GameObject.FindObjectOfType<UIRoot>().gameObject.transform.FindChild("Replay").gameObject.SetActive(false);
         // The player camera's AudioListener is switched back on so live audio is heard again.
         GameObject.FindGameObjectWithTag("Player").GetComponent<CarControl>().currentCamera.gameObject.GetComponent<AudioListener>().enabled = true;
-        ReplayCamera.gameObject.SetActive(false);
+        replayCamera.gameObject.SetActive(false);
     }
 
 

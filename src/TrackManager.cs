@@ -40,21 +40,21 @@ public class TrackManager {
             Track t = new Track();
 
             //跑 Node(Track) 裡全部的子結點
-            foreach (XmlElement cc in trackNode)
+            foreach (XmlElement fieldNode in trackNode)
             {
                 //依照 tagName 來搜尋各屬性
-                switch (cc.Name)
+                switch (fieldNode.Name)
                 {
                 case "Name":
-                    t.name = cc.InnerText;
+                    t.name = fieldNode.InnerText;
                     break;
                 // Level must be an integer; unknown child tags are ignored and leave the field at
                 // its default.
                 case "Level":
-                    t.level = int.Parse(cc.InnerText);
+                    t.level = int.Parse(fieldNode.InnerText);
                     break;
                 case "Desc":
-                    t.desc = cc.InnerText;
+                    t.desc = fieldNode.InnerText;
                     break;
                 }
             }

@@ -154,7 +154,7 @@ public class LapTests
         Assert.Equal(line.positions[0], line.positions[line.positions.Length - 1]);
         Assert.Equal(WayPoints()[count - 1].transform.position, line.positions[line.positions.Length - 2]);
         Assert.Equal("TrackMapObj", line.material.name);
-        Transform markers = Play.Find("RacelLines").transform;
+        Transform markers = Play.Find("RaceLines").transform;
         Assert.Equal(count * 20 + 1, markers.childCount);
         Assert.Equal(-0.45f, markers.GetChild(7).position.y, 3);
         Assert.Equal(WayPoints()[1].transform.position.z, markers.GetChild(20).position.z, 3);
