@@ -102,17 +102,16 @@ public class AICar : MonoBehaviour
         float cross = Vector3.Cross(transform.forward, targetPos - transform.position).y;
         float angle = Vector3.Angle(transform.forward, targetPos - transform.position);
 
-        float angle1 = Vector3.Angle(transform.forward, nextTargetPos - transform.position);
-        float angle2 = Vector3.Angle(targetPos - transform.position, nextTargetPos - transform.position);
-        float angle3 = Vector3.Angle(targetPos - transform.position, nextTargetPos - targetPos);
+        float targetToNextAngle = Vector3.Angle(targetPos - transform.position, nextTargetPos - transform.position);
+        float nextTurnAngle = Vector3.Angle(targetPos - transform.position, nextTargetPos - targetPos);
 
         carControl.accFloat = accScale;
 
         // Target and next point lie on opposite sides of the car, so the target was missed; skip
         // ahead.
-        if (angle2 > 90)
+        if (targetToNextAngle > 90)
         {
-            Debug.Log(gameObject.name + "错过路径点, 角度:" + angle2);
+            Debug.Log(gameObject.name + "错过路径点, 角度:" + targetToNextAngle);
 
             if (pointIndex < wpc.wayPointList.Count - 1)
             {
@@ -138,7 +137,7 @@ public class AICar : MonoBehaviour
         // Corner braking, applied only above speed 40. With turnSpeed 65 the first test trips
         // above 1950, e.g. 30° off at speed 66. The second allows 130 when 25 away and the next
         // leg turns 30°.
-        if (((motor.realSpeed * angle > 30f * turnSpeed) || (motor.realSpeed > turnSpeed * 60f / angle3 * (dis / 25f))))
+        if (((motor.realSpeed * angle > 30f * turnSpeed) || (motor.realSpeed > turnSpeed * 60f / nextTurnAngle * (dis / 25f))))
         {
             if (motor.realSpeed > 40)
             {

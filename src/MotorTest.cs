@@ -29,8 +29,7 @@ public class MotorTest : MonoBehaviour {
 
 	public float dragFactor =0.1f;
 	void Awake(){
-		// The Vector3 is narrowed to a Vector2, so only x 0.5 and y 0.5 are kept.
-		MassCenter = new Vector3(0.5f,0.5f);
+		MassCenter = new Vector2(0.5f,0.5f);
 	}
 
 	void FixedUpdate () {

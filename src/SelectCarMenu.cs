@@ -5,7 +5,7 @@ using UnityEngine;
 /// fade.
 /// </summary>
 public class SelectCarMenu : MonoBehaviour {
-    //single on
+    //singleton
     private static SelectCarMenu instance;
     private bool isClosing = false;
     private bool isOpening = false;

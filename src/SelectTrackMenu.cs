@@ -5,7 +5,7 @@ using UnityEngine;
 /// fade.
 /// </summary>
 public class SelectTrackMenu : MonoBehaviour {
- //single on
+ //singleton
     private static SelectTrackMenu instance;
     private bool isClosing = false;
     private bool isOpening = false;

@@ -74,9 +74,8 @@ public class WheelMotor : MonoBehaviour {
 		// the car moves to the right of the wheel's heading.
 		float dir = Vector3.Cross (transform.forward,motorTest.moveVector).y;
 		slipAngle = (dir>0?1.0f:-1.0f)*Vector3.Angle (transform.forward, motorTest.moveVector) ;
-		Vector3 sideFriction = Vector3.zero;
 		// Side friction acts across the wheel, against the slip.
-		sideFriction = -slipAngle *transform.right;
+		Vector3 sideFriction = -slipAngle *transform.right;
 		return sideFriction;
 	}
 
